@@ -1,0 +1,10 @@
+namespace GameLogic
+{
+    /// <summary>
+    /// Holds no state.
+    /// </summary>
+    class GameLoaderModel : UIModel
+    {
+
+    }
+}

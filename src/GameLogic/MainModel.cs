@@ -1,0 +1,9 @@
+namespace GameLogic
+{
+    /// <summary>
+    /// Holds no state.
+    /// </summary>
+    internal class MainModel : UIModel
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace GameLogic
+{ 
+    public class WaitingModel : UIModel
+    {
+    }
+}
