@@ -203,7 +203,7 @@ public class BambooBar : MonoBehaviour {
     
     private void InitGlow()
     {
-        UIForm form = GameLogic.UIMgr.Get(GameLogic.UUID.Game).GetView().uiform;
+        GameCore.UI.CUIForm form = GameLogic.UIMgr.Get(GameLogic.UUID.Game).GetView().uiform;
         // Normalizes the frame scale against the form scale by the fixed 0.007496 divisor, and
         // then keeps the frame's own authored scale.
         Vector3 localScale = form.transform.localScale/0.007496f;

@@ -1,4 +1,3 @@
-using GameHelper;
 using GameLogic;
 using System;
 using UnityEngine;

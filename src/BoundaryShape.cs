@@ -189,6 +189,8 @@ public class BoundaryShape : DynamicShape {
 			} else {
 				materials = inMats;
 			}
+			texture = materials[1] != null ? materials[1].mainTexture : null;
+			if (texture != null) meshSettings.textureSzie = new Vector2((float)texture.width, (float)texture.height);
 			Init(shapePoints, materials, _meshSettings);
 		}
 

@@ -100,7 +100,8 @@ public class BreedBoss : SkillStar
         {
             // The shared child config is edited in place, so every spawn overwrites it.
             childCfg.bornPosition = pos;
-            childCfg.bornAngle = baseAngle + i *120;
+            childCfg.moveAngleType = MoveAngleType.Fixed;
+            childCfg.moveAngle = baseAngle + i *120;
 
             var star = _gameController.starCtrl.AddStar(childCfg);
 

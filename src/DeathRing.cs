@@ -2,7 +2,6 @@ using UnityEngine;
 using miraTo;
 using Holoville.HOTween;
 using ShatterToolkit;
-using GameCore.Resource;
 using GameCore.UI;
 using GameLogic;
 
@@ -103,6 +102,7 @@ public class DeathRing : MoveableObject
             // Splits the frame into five sub-steps so a fast ring cannot pass through a screen
             // edge in one step.
             float deltaTime = delta / COLLIDE_ITERATION;
+            Vector3 oPosition = _position;
             for (int i = 0; i < COLLIDE_ITERATION; ++ i)
             {
                 bool isCollideEdge;
@@ -112,7 +112,7 @@ public class DeathRing : MoveableObject
             {
                 // Rotation and modes use the whole frame delta; the motion passed is the new
                 // position minus the old.
-                UpdateFreeMovementRotation(delta, _position - position, 1f);
+                UpdateFreeMovementRotation(delta, _position - oPosition, 1f);
                 UpdateObstacleActionMode(delta);
             }
         }

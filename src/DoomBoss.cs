@@ -88,7 +88,8 @@ public class DoomBoss : SkillStar
         for (int i = 0; i < 2; ++i)
         {
             childCfg.bornPosition = pos;
-            childCfg.bornAngle = baseAngle + i *120;
+            childCfg.moveAngleType = MoveAngleType.Fixed;
+            childCfg.moveAngle = baseAngle + i *120;
 
             _gameController.starCtrl.AddStar(childCfg);
         }

@@ -171,7 +171,8 @@ public class DoomStar : Star {
 			cfg.type = enType.DoomChild;
 			cfg.bornPosition = pos;
 			// The three children spread 120 degrees apart from one random start angle.
-			cfg.bornAngle = arg+i*120;
+			cfg.moveAngleType = MoveAngleType.Fixed;
+			cfg.moveAngle = arg+i*120;
 			
 			_gameController.starCtrl.AddStar(cfg);
 		}

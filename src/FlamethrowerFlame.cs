@@ -97,13 +97,14 @@ public class FlamethrowerFlame : MonoBehaviour
 
         this.isThrowerRotating = flamethrower.isRotating;
 
-        // With no effect controller assigned, a "Game_Laser" prefab is spawned under this flame;
-        // fxCtrl stays null.
+        // With no effect controller assigned, a "Game_Laser" prefab is spawned under this flame
+        // and its ParticleCtrl becomes fxCtrl.
         if (fxCtrl == null)
         {
             var fx = Instantiate(GameLogic.Singleton<GameLogic.GameLogicMgr>.Instance.res.GetPrefab("Game_Laser")).transform;
             fx.SetParent(this.transform, false);
             fx.localEulerAngles = new Vector3(0, 0, 0);
+            fxCtrl = fx.GetComponent<ParticleCtrl>();
         }
 
         this.SetLength(width, length);

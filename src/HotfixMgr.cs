@@ -17,12 +17,12 @@ public class HotfixMgr : GameCore.CSingleton<HotfixMgr>
     public event Action onUpdate = () => { };
     public event Action onLateUpdate = () => { };
     
-    void Update()
+    public void Update()
     {
         onUpdate();
     }
 
-    void LateUpdate()
+    public void LateUpdate()
     {
         onLateUpdate();
     }
@@ -46,7 +46,7 @@ public class HotfixMgr : GameCore.CSingleton<HotfixMgr>
         onStart();
     }
 
-    void OnDestroy()
+    public void OnDestroy()
     {
         onDestroy();
     }

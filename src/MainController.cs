@@ -1,9 +1,6 @@
 using UnityEngine;
 using GameCore;
 using GameLogic;
-using Utils;
-using PG.IconModule;
-using Analytics;
 
 /// <summary>
 /// Persistent singleton that outlives scene loads; a later copy destroys itself in Awake so only

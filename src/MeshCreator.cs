@@ -678,7 +678,7 @@ public class MeshCreator : MonoBehaviour
                 targetEdges[0].isCut = targetEdges[0].isCut;
 
                 edges[subEdgeIdx] = targetEdges[0];
-                edges.Insert(subEdgeIdx + 1, new MCShape.MCEdge(cutP2, targetEdges[0].GetVertex(!inIsBack), targetEdges[0].isCut));
+                edges.Insert(subEdgeIdx + 1, targetEdges[0].CopyWithChangedVertex(inIsBack, cutP2));
                 newEdges.Add(targetEdges[0]);
             }
             else if (targetEdges.Count >= 2)

@@ -110,10 +110,11 @@ public class MotherStar : Star
         // born a star which is star dinary config except its type/position
         CStar cfg         = new CStar();
         cfg.CopyFrom(starCfg);
-        cfg.type          = Star.enType.DoomChild;
+        cfg.type          = Star.enType.MotherChild;
         cfg.bornPosition  = _position;
         // Children launch opposite the mother's velocity.
-        cfg.bornAngle     = Mathf.Atan2(_velocity.y, _velocity.x) * Mathf.Rad2Deg - 180;
+        cfg.moveAngleType = MoveAngleType.Fixed;
+        cfg.moveAngle     = Mathf.Atan2(_velocity.y, _velocity.x) * Mathf.Rad2Deg - 180;
 
         MotherChildStar child = _gameController.starCtrl.AddStar(cfg) as MotherChildStar;
         AddChild(child);

@@ -3,7 +3,6 @@ using miraTo;
 using miraTo.Tweens;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
-using miraTo.Physic;
 using System.Linq;
 
 /// <summary>

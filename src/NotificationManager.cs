@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using GameLogic;
-using Analytics;
 
 /// <summary>
 /// Plain C# singleton, created lazily under a lock so it is built only once. The constructor loads

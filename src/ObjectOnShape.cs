@@ -1,6 +1,5 @@
 using UnityEngine;
 using miraTo;
-using miraTo.Physic;
 using miraTo.Tweens;
 using Holoville.HOTween;
 
@@ -117,7 +116,7 @@ public class ObjectOnShape : MonoBehaviour
         transform.parent = parent;
 
         // 设置shpere物体阴影距离
-        QualitySettings qs = QualityManager.qualitySettings;
+        QualityManager.QualityLevelSettings qs = QualityManager.qualitySettings;
 
         if (shadow != null)
         {

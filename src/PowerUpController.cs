@@ -409,7 +409,7 @@ public class PowerUpController : MonoBehaviour {
                 star = stars[i];
                 // Bomb stars and stars not in the Normal core status are never converted to
                 // bamboo.
-                if (star.changableToBamboo && star.coreStatus == Star.CoreStatus.Normal && star.type != Star.enType.Bomb) {
+                if (star.changableToBamboo && star.coreStatus == Star.StarStatus.Normal && star.type != Star.enType.Bomb) {
                     availabeStars.Add(star);
                 }
             }
@@ -434,7 +434,7 @@ public class PowerUpController : MonoBehaviour {
             Star star = null;
             for(int i=0; i<starCount; i++) {
                 star = stars[i];
-                if (star.freezable && star.coreStatus == Star.CoreStatus.Normal) {
+                if (star.freezable && star.coreStatus == Star.StarStatus.Normal) {
                     availabeStars.Add(star);
                 }
             }
@@ -463,9 +463,13 @@ public class PowerUpController : MonoBehaviour {
         }
 
         // Iron edges are checked first. The biggest obstacle is only looked up when there are no
-        // iron edges.
-        if (GetLongestIronEdge() == null) {
-            GetBiggestObstacle();
+        // iron edges. The choice blinks until it is confirmed or cancelled.
+        selectedObstacle = GetLongestIronEdge();
+        if (selectedObstacle == null) {
+            selectedObstacle = GetBiggestObstacle();
+        }
+        if (selectedObstacle != null) {
+            selectedObstacle.StartBlink();
         }
 
         return true;

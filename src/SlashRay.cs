@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 
 using miraTo;
-using GameCore.Resource;
 
 using Object = UnityEngine.Object;
 using GameCore.UI;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Holoville.HOTween;
 using miraTo;
-using miraTo.Levels;
 using GameLogic;
 using Vectrosity;
 using PigeonCoopToolkit.Effects.Trails;
@@ -181,6 +180,13 @@ public class Star : MoveableObject
 		if (unbinded)
 		{
 			_collidableWithObstacle = false;
+			// Unbinded stars bounce off the visible screen at their depth, bottom raised by 0.5, as death rings do.
+			Camera cam = GameController.cameraPerspective;
+			float z = transform.position.z - cam.transform.position.z;
+			Vector3 size = cam.ViewportToWorldPoint(new Vector3(1f, 1f, z)) - cam.ViewportToWorldPoint(new Vector3(0f, 0f, z));
+			float w = size.x * 0.5f, h = size.y * 0.5f;
+			_screenBound = new ShapePoint[] { new ShapePoint(-w, h, ShapePointType.Normal, 0), new ShapePoint(w, h, ShapePointType.Normal, 1),
+				new ShapePoint(w, -h + 0.5f, ShapePointType.Normal, 2), new ShapePoint(-w, -h + 0.5f, ShapePointType.Normal, 3), new ShapePoint(-w, h, ShapePointType.Normal, 4) };
 		}
 		
 		if (changing)
@@ -430,6 +436,28 @@ public class Star : MoveableObject
         }
 	}
 	
+	/// <summary>
+	/// A star of the given type takes this star's place and heading and grows in with the change animation;
+	/// this star leaves the game.
+	/// </summary>
+	public virtual void ChangeTo(Star.enType type)
+	{
+		CStar cfg = new CStar();
+		cfg.CopyFrom(starCfg);
+		cfg.type = type;
+		cfg.bornPosition = _position;
+		cfg.bornAngle = _rotationAngle;
+		cfg.moveAngleType = MoveAngleType.Fixed;
+		cfg.moveAngle = Mathf.Atan2(_velocity.y, _velocity.x) * Mathf.Rad2Deg;
+		Star star = _gameController.starCtrl.AddStar(cfg);
+		if (star != null)
+		{
+			star.PlayChangeOutAnim();
+		}
+		_soundManager.Play("Slice_Bamboo");
+		_gameController.starCtrl.RemoveStar(this);
+	}
+
 	private void PlayChangeOutAnim()
 	{
 		// The star starts at half size with its inner core speed at zero, then ramps up.

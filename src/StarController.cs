@@ -1,6 +1,5 @@
 using GameLogic;
 using System.Collections.Generic;
-using UI;
 using UnityEngine;
 
 /// <summary>

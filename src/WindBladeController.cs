@@ -1,7 +1,6 @@
 using GameLogic;
 using miraTo;
 using System.Collections.Generic;
-using UI;
 using UnityEngine;
 
 public class WindBladeController : IController

@@ -1,4 +1,3 @@
-using CrasheyeLib;
 using System;
 using UnityEngine;
 
@@ -52,6 +51,7 @@ namespace GameCore
             CSingleton<global::MonoPool>.Instance.Update();
             CSingleton<global::HotfixMgr>.Instance.Update();
             CSingleton<global::CCoroutineManager>.Instance.Update();
+            OnEscClick();
         }
 		
         protected override void OnLateUpdate()

@@ -283,19 +283,19 @@ namespace GameLogic
             switch (type)
             {
                 case BonusType.Bomb:
-                    powerUpController.UseBombPowerUp();
+                    powerUpController.UseBombPowerUp(true);
                     break;
                 case BonusType.Buddha:
-                    powerUpController.UseBuddhaPowerUp();
+                    powerUpController.UseBuddhaPowerUp(true);
                     break;
                 case BonusType.Ice:
-                    powerUpController.UseIcePowerUp();
+                    powerUpController.UseIcePowerUp(true);
                     break;
                 case BonusType.Bamboo:
-                    powerUpController.UseBambooPowerUp();
+                    powerUpController.UseBambooPowerUp(true);
                     break;
                 case BonusType.Shield:
-                    powerUpController.AddShieldPowerUp();
+                    powerUpController.AddShieldPowerUp(true);
                     break;
             }
 

@@ -300,7 +300,7 @@ namespace GameLogic
             {
                 // Items are granted only in the success branch; a shortfall opens the currency
                 // shop and leaves this panel open.
-                CSingleton<PlayerData>.Instance.UseItem(1002, cost, buySuccess: () =>
+                CSingleton<PlayerData>.Instance.UseItem(1002, cost, sucCallback: () =>
                 {
                     // Toast, grant and list refresh wait until the panel has finished sliding out.
                     Close(() =>
@@ -313,7 +313,7 @@ namespace GameLogic
                         uiCtrl.Call("RefreshBuyItemPopup");
                     });
                 },
-                notEnoughDiamond: () =>
+                failCallback: () =>
                 {
                     UIMgr.Open(UUID.Shop).Call("BuyCoins");
                 });

@@ -8,7 +8,6 @@ using Holoville.HOTween.Core;
 using UnityEngine.Events;
 using DG.Tweening;
 using GameCore;
-using GameCore.MVC;
 using GameCore.UGUI;
 
 namespace GameLogic

@@ -66,7 +66,13 @@ namespace GameLogic
                 "fx_shuodao", "assets/z_res/effect/huodao/prefabs/huodao.prefab",
                 "fx_dunpai", "assets/z_res/effect/dunpai/prefabs/dunpai.prefab",
                 "fx_boss_ghost_xs", "assets/effects/3d/EF_yinsheng_XS.prefab",
-                "fx_boss_ghost_cx", "assets/effects/3d/EF_yinsheng_CX.prefab"
+                "fx_boss_ghost_cx", "assets/effects/3d/EF_yinsheng_CX.prefab",
+                "Ice Block", "assets/bundle/game/prefabs/powerup/IceBlock.prefab",
+                "Dragon Breath Wind", "assets/bundle/game/prefabs/powerup/DragonBreathWind.prefab",
+                "Thunderbolt Anim", "assets/effects/3d/Thunderbolt.prefab",
+                "Obstacle Smoke", "assets/bundle/game/prefabs/obstacle/ObstacleSmoke.prefab",
+                "Obstalce Electricity", "assets/bundle/game/prefabs/obstacle/ObstacleElectricity.prefab",
+                "Game_Laser", "assets/bundle/game/prefabs/Flamethrower/Game_Laser.prefab"
             };
             for (int i = 0; i < prefabs.Length - 1; i += 2)
             {
@@ -107,8 +113,9 @@ namespace GameLogic
             LoadStar(Star.enType.TimeScale, "assets/bundle/game/prefabs/star/Star_TimeScale.prefab");
             LoadStar(Star.enType.Bomb, "assets/bundle/game/prefabs/star/Star_Bomb.prefab");
             LoadStar(Star.enType.Shield, "assets/bundle/game/prefabs/star/Star_Shield.prefab");
-            // These three child types share the standard star prefab under their own keys.
-            LoadStar(Star.enType.MotherChild, "assets/bundle/game/prefabs/star/Star_Standard.prefab");
+            // Doom and comet children share the standard star prefab under their own keys; a mother's child
+            // needs its MotherChildStar.
+            LoadStar(Star.enType.MotherChild, "assets/bundle/game/prefabs/star/Star_MotherChild.prefab");
             LoadStar(Star.enType.DoomChild, "assets/bundle/game/prefabs/star/Star_Standard.prefab");
             LoadStar(Star.enType.CometChild, "assets/bundle/game/prefabs/star/Star_Standard.prefab");
 
@@ -121,32 +128,26 @@ namespace GameLogic
             foreach (var boss in curLevel.doomBoss)
             {
                 LoadAsset(enResType.Prefab, string.Concat("boss_", boss.bossType), string.Concat("assets/bundle/game/prefabs/boss/boss_", boss.bossType, ".prefab"));
-                break;
             }
             foreach (var boss in curLevel.breedBoss)
             {
                 LoadAsset(enResType.Prefab, string.Concat("boss_", boss.bossType), string.Concat("assets/bundle/game/prefabs/boss/boss_", boss.bossType, ".prefab"));
-                break;
             }
             foreach (var boss in curLevel.expandBoss)
             {
                 LoadAsset(enResType.Prefab, string.Concat("boss_", boss.bossType), string.Concat("assets/bundle/game/prefabs/boss/boss_", boss.bossType, ".prefab"));
-                break;
             }
             foreach (var boss in curLevel.accelBoss)
             {
                 LoadAsset(enResType.Prefab, string.Concat("boss_", boss.bossType), string.Concat("assets/bundle/game/prefabs/boss/boss_", boss.bossType, ".prefab"));
-                break;
             }
             foreach (var boss in curLevel.ghostBoss)
             {
                 LoadAsset(enResType.Prefab, string.Concat("boss_", boss.bossType), string.Concat("assets/bundle/game/prefabs/boss/boss_", boss.bossType, ".prefab"));
-                break;
             }
             foreach (var boss in curLevel.smokeBoss)
             {
                 LoadAsset(enResType.Prefab, string.Concat("boss_", boss.bossType), string.Concat("assets/bundle/game/prefabs/boss/boss_", boss.bossType, ".prefab"));
-                break;
             }
 
             //  obstacle

@@ -1,4 +1,3 @@
-using Lua;
 using GameCore.UGUI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,22 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CrasheyeLib;
 using DG.Tweening;
 using GameCore;
-using GameCore.DataCencer;
-using GameUi;
 using miraTo;
-using miraTo.Utils;
-using Level;
 using Newtonsoft.Json.Linq;
-using Tool;
 using UnityEngine;
 using HedgehogTeam.EasyTouch;
 using Holoville.HOTween;
 using Random = UnityEngine.Random;
 
-using UNIHper;
 
 namespace GameLogic
 {
@@ -431,7 +424,7 @@ namespace GameLogic
 
                 if (active.bambooBar != null)
                 {
-                    active.bambooBar.Reset();
+                    active.bambooBar.ResetBar();
                 }
 
                 // Restores the slash budget only for limited-slash stages. A target of 0 means
@@ -691,7 +684,7 @@ namespace GameLogic
                 UnlinkAllShapeObjects();
                 // The reference is dropped straight away. The swipe-out animation owns the old
                 // shape from here, and a new one can be made at once.
-                active.boundaryShape.SwipeOutAnimation(0.5f);
+                active.boundaryShape.SwipeOutAnimation(0.5f, true);
                 active.boundaryShape = null;
             }
         }

@@ -1,6 +1,5 @@
 using System;
 
-using GameLogic.GameLogicUtils;
 
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,3 @@
-using Lua;
 using UnityEngine;
 
 namespace GameLogic

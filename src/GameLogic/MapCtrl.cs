@@ -1,5 +1,4 @@
 namespace GameLogic {
-	using AdsAdmobType;
 	using DG.Tweening;
 	using GameCore;
 	using UnityEngine;
@@ -732,7 +731,7 @@ namespace GameLogic {
 		{
 			// Guards against the level list being refreshed before the chapters are built, or when
 			// the selected chapter is out of range.
-			if (this.mapChapterList.Count <= model.curSelectChapter)
+			if (model.curSelectChapter < 0 || this.mapChapterList.Count <= model.curSelectChapter)
 			{
 				return;
 			}

@@ -1,7 +1,6 @@
 namespace GameLogic
 {
     using GameCore;
-    using GameCore.Utils;
     using GameCore.UGUI;
     using UnityEngine;
 
@@ -129,6 +128,7 @@ namespace GameLogic
                         Singleton<TextManager>.Instance.SetCurrentLanguage("en_us");
                         break;
                 }
+                UIMgr.SetLanguage();
             } );
 
             // Any language other than zh_cn selects English in the list.

@@ -57,7 +57,7 @@ namespace GameLogic
                 cell.Create(index, rectTransform);
                 go.GetComponent<CUIButton>().onClick.AddListener(() => 
                 {
-                    this.BuyOffer(index);
+                    this.BuyOffer(cell);
                 });
                 return cell;
             });
@@ -97,7 +97,7 @@ namespace GameLogic
 
         private void OnCloseClick()
         {
-            Close(null);
+            Close();
         }
 
         private void OnTabClick(int idx)
@@ -105,6 +105,7 @@ namespace GameLogic
             for (int i = 0; i < this.view.tabs.Length; i++)
             {
                 this.view.tabs[i].isOn = (i == idx);
+                Utility.CustomSetActive(this.view.frames[i], i == idx);
             }
             this.initAction[idx]();
         }
@@ -140,8 +141,9 @@ namespace GameLogic
             item.SetData(cfg);
         }
 
-        private void BuyOffer(int idx)
+        private void BuyOffer(OfferItem cell)
         {
+            cell.OnBuyClick();
         }
 
         private void CallSDKPay(CoinItem cell)
@@ -528,7 +530,7 @@ namespace GameLogic
                 });
             }
 
-            private void OnBuyClick()
+            internal void OnBuyClick()
             {
                 switch (cfg.Type1)
                 {
@@ -542,7 +544,7 @@ namespace GameLogic
                     case 2:   // 钻石
                         CSingleton<PlayerData>.Instance.UseItem(1002, int.Parse(cfg.Price), delegate
                         {
-                            OnBuySuc();
+                            this.uiCtrl.OnBuyLibaoSuc(cfg);
 
                         }, delegate
                         {

@@ -1,7 +1,5 @@
 namespace GameLogic {
 	using UnityEngine;
-	using EnumDefine;
-	using pb;
 	using DG.Tweening;
 	using GameCore;
 

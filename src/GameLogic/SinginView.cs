@@ -2,7 +2,6 @@ namespace GameLogic {
 	using UnityEngine;
 	using UnityEngine.UI;
 	using GameCore.UGUI;
-	using pb;
 
 	public class SinginView : UIView
 	{

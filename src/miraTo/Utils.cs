@@ -56,7 +56,7 @@ namespace miraTo
 			to.normals = from.normals;
 		}
 
-		public static void SetLayerRecursively(GameObject obj, int newLayer)
+		public static void SetLayerRecursively(this GameObject obj, int newLayer)
 		{
 			obj.layer = newLayer;
 			foreach (Transform child in obj.transform)

@@ -670,7 +670,7 @@ namespace miraTo
         }
 
         //Rotate vector from angle
-        public static Vector3 RotateVector(Vector3 vector, float angle)
+        public static Vector3 RotateVector(this Vector3 vector, float angle)
         {
             // angle is in degrees. The negated angle and the sign layout below together rotate
             // counter-clockwise for positive values. Example: (1,0) by 90 gives (0,1). z is

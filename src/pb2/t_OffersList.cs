@@ -1,0 +1,19 @@
+namespace pb2 {
+
+    [global::System.Serializable, global::ProtoBuf.ProtoContract(Name = @"t_OffersList")]
+    public class t_OffersList : global::ProtoBuf.IExtensible
+    {
+        private global::System.Collections.Generic.List<t_Offers> _list = new global::System.Collections.Generic.List<t_Offers>();
+        [global::ProtoBuf.ProtoMember(1, Name = @"list", DataFormat = global::ProtoBuf.DataFormat.Default)]
+        public global::System.Collections.Generic.List<t_Offers> list
+        {
+            get { return _list; }
+            set { _list = value; }
+        }
+        private global::ProtoBuf.IExtension extensionObject;
+
+        global::ProtoBuf.IExtension global::ProtoBuf.IExtensible.GetExtensionObject(bool createIfMissing)
+          => global::ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
+    }
+
+}
