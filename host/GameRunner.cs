@@ -24,6 +24,9 @@ namespace Host
                 if (File.Exists(Path.Combine(dir.FullName, "Game.sln"))) return dir.FullName;
             for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
                 if (File.Exists(Path.Combine(dir.FullName, "Game.sln"))) return dir.FullName;
+            // Built elsewhere (--artifacts-path): the repository this assembly was built from.
+            foreach (var a in typeof(GameRunner).Assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false).Cast<System.Reflection.AssemblyMetadataAttribute>())
+                if (a.Key == "RepoRoot" && File.Exists(Path.Combine(a.Value, "Game.sln"))) return Path.GetFullPath(a.Value);
             throw new DirectoryNotFoundException("Game.sln not found above the current folder");
         }
 
@@ -100,20 +103,25 @@ namespace Host
             return forms.OrderByDescending(f => f.GetComponent<Canvas>().sortingOrder).ToList();
         }
 
+        // The first active node named NAME in the open forms, the last opened first. "NAME | TEXT" takes the first such
+        // node that shows TEXT in itself or below it (rows cloned from one template share their name).
         public static GameObject FindNode(string name)
         {
+            string text = null;
+            int bar = name.IndexOf(" | ", StringComparison.Ordinal);
+            if (bar >= 0) { text = name.Substring(bar + 3); name = name.Substring(0, bar); }
             foreach (var form in Forms())
             {
-                var hit = Find(form.transform, name);
+                var hit = Find(form.transform, name, text);
                 if (hit != null) return hit;
             }
             return null;
         }
-        static GameObject Find(Transform t, string name)
+        static GameObject Find(Transform t, string name, string text)
         {
             if (!t.gameObject.activeInHierarchy) return null;
-            if (t.name == name) return t.gameObject;
-            for (int i = 0; i < t.childCount; i++) { var hit = Find(t.GetChild(i), name); if (hit != null) return hit; }
+            if (t.name == name && (text == null || t.GetComponentsInChildren<Text>().Any(x => x.text == text))) return t.gameObject;
+            for (int i = 0; i < t.childCount; i++) { var hit = Find(t.GetChild(i), name, text); if (hit != null) return hit; }
             return null;
         }
 

@@ -22,6 +22,7 @@ namespace Host
                 string line;
                 if (lines.TryTake(out line))
                 {
+                    Console.WriteLine("> " + line);
                     Console.Write(runner.Execute(line));
                     Console.Out.Flush();
                 }

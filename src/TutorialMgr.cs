@@ -83,10 +83,11 @@ public class TutorialMgr : CSingleton<TutorialMgr>
         }
         if (tutorials.Peek().SuitableCondition())
         {
-            // The tutorial UI is loaded and opened before OnEnter so the first action's Call
-            // targets exist.
+            // The tutorial UI is loaded and opened before OnEnter, and the form loads
+            // asynchronously, so the tutorial waits until the first action's Call targets exist.
             UIMgr.Load(UUID.Tutorial);
             UIMgr.Open(UUID.Tutorial);
+            if (UIMgr.Get(UUID.Tutorial).GetView().uiform == null) return;
             curTutorial = tutorials.Dequeue();
             curTutorial.OnEnter();
         }

@@ -151,15 +151,15 @@ public class UniHttp
 
         yield return req.SendWebRequest();
 
-        // HTTP and network errors both report code 0 with body "0"; only a completed non-200 reply
-        // reports -1.
+        // HTTP and network errors report -1 with body "0", like a completed non-200 reply; only a
+        // 200 reply reports 0.
         if (req.isHttpError == true)
 		{
-            callback?.Invoke(0, "0");
+            callback?.Invoke(-1, "0");
         }
         else if (req.isNetworkError == true)
         {
-            callback?.Invoke(0, "0");
+            callback?.Invoke(-1, "0");
         }
         else if(req.responseCode == 200)
         {

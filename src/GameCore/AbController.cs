@@ -16,7 +16,6 @@ namespace GameCore
         public AbResConfig resConfig;
 
         private readonly Dictionary<string, CAsset> assets = new Dictionary<string, CAsset>();
-        private readonly SynchronizationContext mainThread = SynchronizationContext.Current;
 
         public AbController(string name)
         {
@@ -49,6 +48,7 @@ namespace GameCore
             CAsset asset = LoadImme(tag, type, assetName, normalize);
             if (onLoaded != null)
             {
+                SynchronizationContext mainThread = SynchronizationContext.Current;
                 if (mainThread != null)
                 {
                     mainThread.Post(_ => onLoaded(asset), null);

@@ -91,6 +91,7 @@ namespace GameCore
             CSingleton<global::AudioMgr>.CreateInstance();
             CSingleton<global::HotfixMgr>.CreateInstance();
             CSingleton<EscKeyHandlerMgr>.CreateInstance();
+            CSingleton<global::TutorialMgr>.CreateInstance();
 			AndroidUtils.Init();
         }
 

@@ -557,7 +557,8 @@ namespace GameLogic
 
         /// <summary>
         /// Restarts the level only while item 1001 has a positive count. Otherwise it shows a
-        /// message and opens energy buying, but only while the count is below its maximum.
+        /// message; energy buying lives on the map, so it opens only while the map is open and the
+        /// count is below its maximum.
         /// </summary>
         void Replay()
         {
@@ -573,7 +574,7 @@ namespace GameLogic
             {
                 UIMgr.Get(UUID.PopupTips).Call("PopupTips", "Energy is not enough!");
                 ItemData energyData = CSingleton<PlayerData>.Instance.GetItemById(1001);
-                if (energyData.num < energyData.maxNum)
+                if (energyData.num < energyData.maxNum && UIMgr.Get(UUID.Map).isOpen)
                 {
                     UIMgr.Get(UUID.Map).Call("BuyEnergy");
                 }
@@ -934,8 +935,8 @@ namespace GameLogic
             }
 
             /// <summary>
-            /// Marks the selected level as passed and writes its star count. maxStar is
-            /// overwritten, not maxed, so replaying with fewer stars lowers it.
+            /// Marks the selected level as passed and keeps its best star count, so replaying with
+            /// fewer stars does not lower it.
             /// </summary>
             void SaveLevelData()
             {
@@ -945,7 +946,7 @@ namespace GameLogic
                 {
                     levelData.isPass = true;
                 }
-                levelData.maxStar = (int)Singleton<GameLogicMgr>.Instance.game.scoreKeeper.numStars;
+                levelData.maxStar = Mathf.Max(levelData.maxStar, Singleton<GameLogicMgr>.Instance.game.scoreKeeper.numStars);
                 CSingleton<PlayerData>.Instance.Save();
             }
 
@@ -970,7 +971,7 @@ namespace GameLogic
                 {
                     UIMgr.Get(UUID.PopupTips).Call("PopupTips", "Energy is not enough!");
                     ItemData energyData = CSingleton<PlayerData>.Instance.GetItemById(1001);
-                    if (energyData.num < energyData.maxNum)
+                    if (energyData.num < energyData.maxNum && UIMgr.Get(UUID.Map).isOpen)
                     {
                         UIMgr.Get(UUID.Map).Call("BuyEnergy");
                     }

@@ -42,10 +42,8 @@ namespace GameLogic {
             DateTime time = Utility.ToUtcTime2Local(TimeManager.Instance.GetServerCurTime());
             DateTime d2 = new DateTime(time.Year, time.Month, time.Day).AddDays(1);
             DateTime start = new DateTime(1970, 1, 1);
-            // Next local midnight in Unix seconds, shifted back 8 hours as a UTC+8 wall clock and
-            // then one second past it. E.g. a d2 one day after the epoch gives 86400 - 28800 + 1 =
-            // 57601.
-            int toTime = (int)(d2 - start).TotalSeconds - 3600 * 8 + 1;
+            // The device's next local midnight in Unix seconds, one second past it.
+            int toTime = (int)(d2.ToUniversalTime() - start).TotalSeconds + 1;
             timestamp = toTime;
             CSingleton<PlayerData>.Instance.Save();
             DateTime t2 = Utility.ToUtcTime2Local(timestamp);
@@ -95,8 +93,8 @@ namespace GameLogic {
             DateTime time = Utility.ToUtcTime2Local(TimeManager.Instance.GetServerCurTime());
             DateTime d2 = new DateTime(time.Year, time.Month, time.Day).AddDays(1);
             DateTime start = new DateTime(1970, 1, 1);
-            // Same next-midnight calculation as DailyData.Clear.
-            int toTime = (int)(d2 - start).TotalSeconds - 3600 * 8 + 1;
+            // The device's next local midnight in Unix seconds, one second past it.
+            int toTime = (int)(d2.ToUniversalTime() - start).TotalSeconds + 1;
             nextSinginTime = toTime;
             CSingleton<PlayerData>.Instance.Save();
             DateTime t2 = Utility.ToUtcTime2Local(nextSinginTime);

@@ -34,7 +34,8 @@ static class Levels
             Lv(2, 0.3f, 3, Ngon(6, 2.4f, 3.6f)).DeathRing(Ring.e1, 0, 2).S(T.Standard, 0, -1),
             // 13: tutorial, the TimeScale star sits still on the guided cut (-2.5,-3.2)-(2.5,-3.2).
             Lv(2, 0.3f, 2, Rect(5, 8)).S(T.TimeScale, 0, -3.2f, 0).S(T.Standard, 0, 1, 1.2f, 0),
-            Lv(2, 0.3f, 5, Ngon(8, 2.5f, 3.8f, 67.5f)).Boss(enBossType.Breed, 0, 1).S(T.Bomb, 0, -2),
+            // 14: the bomb star sits still at (0,-3).
+            Lv(2, 0.3f, 5, Ngon(8, 2.5f, 3.8f, 67.5f)).Boss(enBossType.Breed, 0, 1).S(T.Bomb, 0, -3, 0),
             Lv(2, 0.3f, 3, Plus(5, 8, 2.4f)).S(T.Doom, 0, 0).S(T.Shield, 0, 2.5f).Obstacle(Obs.Staple_1, 0, -2.5f, 90),
             Lv(2, 0.3f, 5, Rect(5, 8)).Boss(enBossType.Expand, 0, 1).S(T.Score, 0, -2),
             Lv(2, 0.3f, 1, StarShape(6, 2.5f, 3.8f, 0.6f)).S(T.Fast, 0, 0).S(T.Standard, 0, 1),
@@ -181,7 +182,7 @@ static class Levels
             case enBossType.Breed: lv.breedBoss.Add(Skill(new CBreedStar { childLifetime = 6, childCfg = NewStar(T.Fast, 0, 0) }, boss, x, y, 4, 2, 1)); break;
             case enBossType.Expand: lv.expandBoss.Add(Skill(new CExpandStar { scale = 1.6f }, boss, x, y, 4, 2, 4)); break;
             case enBossType.Accelerate: lv.accelBoss.Add(Skill(new CAccelerateStar { speedScale = 2 }, boss, x, y, 4, 2, 3)); break;
-            case enBossType.Ghost: lv.ghostBoss.Add(Skill(new CGhostStar { flashFrequency = 0.3f }, boss, x, y, 4, 2, 4)); break;
+            case enBossType.Ghost: lv.ghostBoss.Add(Skill(new CGhostStar { flashFrequency = 1f }, boss, x, y, 4, 2, 4)); break;
             case enBossType.Smoke: lv.smokeBoss.Add(Skill(new CSmokeStar(), boss, x, y, 5, 2, 5)); break;
             default: throw new ArgumentException("boss " + boss);
         }

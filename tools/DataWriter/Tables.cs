@@ -44,10 +44,10 @@ static class Tables
         } });
         Save(dir, new t_CoinsList { list = new List<t_Coins>
         {
-            Coins(1, 1, "$0.99", "diamonds.100", 1002, 100),
-            Coins(2, 1, "$4.99", "diamonds.550", 1002, 550),
-            Coins(3, 1, "$9.99", "diamonds.1200", 1002, 1200),
-            Coins(4, 2, "20", "", 1003, 500),
+            Coins(1, 2, "20", "", 1003, 500),
+            Coins(2, 1, "$0.99", "diamonds.100", 1002, 100),
+            Coins(3, 1, "$4.99", "diamonds.550", 1002, 550),
+            Coins(4, 1, "$9.99", "diamonds.1200", 1002, 1200),
             Coins(5, 3, "", "", 1002, 5),
         } });
         Save(dir, new t_SinginList { list = new[]
@@ -128,6 +128,16 @@ static class Tables
         T(10099, "Get more energy to keep playing!", "获取更多体力继续游戏！"),
         T(10102, "Login failed. Please check your network.", "登录失败，请检查网络。"),
         T(10103, "Retry", "重试"),
+        // Labels of the sign-in and settings screens ("#key" nodes).
+        T(10150, "Daily Reward", "每日签到"),
+        T(10151, "Claim", "领取"),
+        T(10152, "Settings", "设置"),
+        T(10153, "Sound", "音效"),
+        T(10154, "Music", "音乐"),
+        T(10155, "Language", "语言"),
+        T(10156, "Log in", "登录"),
+        T(10157, "Rate Us", "给我们评分"),
+        T(10158, "Contact Us", "联系我们"),
         T(21001, "Energy", "体力"),
         T(21002, "Diamonds", "钻石"),
         T(21003, "Coins", "金币"),

@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using GameLogic;
+using miraTo;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Playing a level from the game's start: main -> map -> level 1, then swipes that cut the board or hit its star.
+    public class LevelTests
+    {
+        // Level 1's board is 3 x 8 world units around the screen's centre; the camera shows 128 px a unit, so world (x, y)
+        // is pixel (360 + 128x, 640 + 128y). Its star runs along y = 0.
+        static string Swipe(float x1, float y1, float x2, float y2)
+        {
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "swipe {0} {1} {2} {3}",
+                360 + 128 * x1, 640 + 128 * y1, 360 + 128 * x2, 640 + 128 * y2);
+        }
+
+        // A player who has done level 1's lesson (its PlayerPrefs key is set), so the level is played by free cuts.
+        static GameProcess NewGame()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "slice-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{ \"Tutorial_Slash\": 1 }");
+            return new GameProcess(dataDir: data);
+        }
+
+        // Main -> play -> map -> chapter 1 -> level 1; returns the screen while the level loads.
+        static string OpenLevelOne(GameProcess game)
+        {
+            game.Run("wait 120");
+            game.Run("click @BtnPlay");
+            game.Run("wait 120");
+            if (game.Screen().Contains("Canvas_Singin")) game.Run("click btnClose");
+            game.Run("wait 30");
+            game.Run("click @Item_chapter_tpl(Clone)");
+            game.Run("wait 30");
+            game.Run("click @Item_level_tpl(Clone)");
+            var loading = game.Screen();
+            game.Run("wait 150");
+            return loading;
+        }
+
+        [Fact]
+        public void CutsFromTheStartWinLevelOne()
+        {
+            using (var game = NewGame())
+            {
+                var loading = OpenLevelOne(game);
+                Assert.Contains("== Canvas_Loading", loading);
+                Assert.Contains("@tipsMsg \"", loading);
+                var hud = game.Screen();
+                Assert.DoesNotContain("Canvas_Loading", hud);
+                Assert.Contains("== canvas_game", hud);
+                Assert.Contains("@Hear_Num \"3\"", hud);
+
+                // Each cut misses the star; the bar loses a piece at once.
+                game.Run(Swipe(-2.5f, 3f, 2.5f, 3f));
+                Assert.Contains("RemovedSliceBar_0", game.Screen());
+                game.Run(Swipe(-2.5f, 1f, 2.5f, 1f));
+                Assert.DoesNotContain("@Popup_Win", game.Screen());
+
+                // 9 + 8.4 of 24 is gone: more than the 60% level 1 asks for.
+                game.Run(Swipe(-2.5f, -1.2f, 2.5f, -1.2f));
+                game.Run("wait 240");
+                var won = game.Screen();
+                Assert.Contains("@Popup_Win", won);
+                Assert.Contains("BtnNext (click)", won);
+                Assert.Contains("@Hear_Num \"3\"", won);
+            }
+        }
+
+        [Fact]
+        public void ASlashThroughAStarCostsASwordAndTheLastFailsTheLevel()
+        {
+            using (var game = NewGame())
+            {
+                OpenLevelOne(game);
+                game.Run(Swipe(-2.5f, 0f, 2.5f, 0f));
+                game.Run("wait 300");
+                var hurt = game.Screen();
+                Assert.Contains("@Hear_Num \"2\"", hurt);
+                Assert.DoesNotContain("@Popup_Fail", hurt);
+
+                // The stage comes back after its refresh; two more hits break the other swords.
+                game.Run("wait 180");
+                game.Run(Swipe(-2.5f, 0f, 2.5f, 0f));
+                game.Run("wait 480");
+                game.Run(Swipe(-2.5f, 0f, 2.5f, 0f));
+                game.Run("wait 300");
+                var failed = game.Screen();
+                Assert.Contains("@Hear_Num \"0\"", failed);
+                Assert.Contains("@Popup_Fail", failed);
+                Assert.Contains("BtnRetry (click)", failed);
+            }
+        }
+    }
+
+    // The cut's rules, in process, through the game's own shape (DynamicShape), geometry (iMath) and GameWrapper code:
+    // a chord splits the board in two, the side with the stars is kept, and stars on both sides refuse the cut.
+    [Collection("Engine")]
+    public class LevelCutRuleTests : IDisposable
+    {
+        readonly List<GameObject> m_Made = new List<GameObject>();
+
+        public LevelCutRuleTests() { TestEngine.Init(); }
+
+        public void Dispose()
+        {
+            foreach (var go in m_Made) UnityEngine.Object.Destroy(go);
+            EngineHost.RunFrame();
+        }
+
+        GameObject Make(string name, bool active = true)
+        {
+            var go = new GameObject(name);
+            go.SetActive(active);
+            m_Made.Add(go);
+            return go;
+        }
+
+        // A 3 x 8 board (clockwise, as the levels are written) and a horizontal cut through it at height y.
+        SliceInfo Cut(float y)
+        {
+            var points = new[]
+            {
+                new ShapePoint(-1.5f, -4f, ShapePointType.Normal, 0), new ShapePoint(-1.5f, 4f, ShapePointType.Normal, 1),
+                new ShapePoint(1.5f, 4f, ShapePointType.Normal, 2), new ShapePoint(1.5f, -4f, ShapePointType.Normal, 3),
+            };
+            var shape = Make("Shape").AddComponent<DynamicShape>();
+            shape.Init(points, new Material[3], new MeshCreatorSettings(0.01f, 0.99f));
+            var hits = new List<IntersectionPoint>();
+            shape.GetSegmentIntersectionPoints(new Vector2(-3f, y), new Vector2(3f, y), ref hits);
+            Assert.Equal(2, hits.Count);
+            SliceInfo info;
+            Assert.True(shape.GetSlices(hits[0], hits[1], out info));
+            return info;
+        }
+
+        // Which parts GameWrapper would keep with stars at these points.
+        void Decide(SliceInfo info, Vector2[] stars, out bool keepPart1, out bool keepPart2)
+        {
+            // The wrapper reads the level's objects through GameController.active; an inactive one holds them here.
+            var gc = Make("GameController", false).AddComponent<GameController>();
+            var active = typeof(GameController).GetField("_active", BindingFlags.NonPublic | BindingFlags.Static);
+            active.SetValue(null, gc);
+            gc.starCtrl = new StarController();
+            gc.flameCtrl = new FlamethrowerController();
+            gc.podCtrl = new ElectricPodController();
+            gc.winBladeCtrl = new WindBladeController();
+            foreach (var p in stars)
+            {
+                var star = Make("Star", false).AddComponent<Star>();
+                typeof(MoveableObject).GetField("_position", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(star, (Vector3)p);
+                gc.starCtrl.AddStar(star);
+            }
+            var args = new object[] { new List<Star>(), info.part1, info.part2, false, false };
+            try
+            {
+                typeof(GameWrapper).GetMethod("DecideToRemaningPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new GameWrapper(), args);
+            }
+            finally { active.SetValue(null, null); }
+            keepPart1 = (bool)args[3];
+            keepPart2 = (bool)args[4];
+        }
+
+        [Fact]
+        public void ACutSplitsTheBoardIntoTwoPartsThatMakeItsArea()
+        {
+            var info = Cut(3f);
+            float a1 = iMath.ShapeArea(info.part1), a2 = iMath.ShapeArea(info.part2);
+            Assert.Equal(24f, a1 + a2, 3);
+            Assert.Equal(3f, Mathf.Min(a1, a2), 3);
+            Assert.Equal(21f, Mathf.Max(a1, a2), 3);
+        }
+
+        [Fact]
+        public void TheSideWithTheStarsIsKept()
+        {
+            // The star is in the small top part: that part stays, though it is the smaller one.
+            var info = Cut(3f);
+            bool keep1, keep2;
+            Decide(info, new[] { new Vector2(0f, 3.5f) }, out keep1, out keep2);
+            Assert.True(keep1 != keep2);
+            var kept = keep1 ? info.part1 : info.part2;
+            Assert.True(iMath.PointInPolygon(new Vector2(0f, 3.5f), kept));
+            Assert.Equal(3f, iMath.ShapeArea(kept), 3);
+
+            // With the star below the cut, the big part stays and the top 3 of 24 is what the cut removes.
+            Decide(info, new[] { new Vector2(0f, 0f) }, out keep1, out keep2);
+            Assert.True(keep1 != keep2);
+            Assert.Equal(21f, iMath.ShapeArea(keep1 ? info.part1 : info.part2), 3);
+        }
+
+        [Fact]
+        public void ACutWithStarsOnBothSidesIsRefused()
+        {
+            var info = Cut(0f);
+            bool keep1, keep2;
+            Decide(info, new[] { new Vector2(0f, 2f), new Vector2(0f, -2f) }, out keep1, out keep2);
+            Assert.True(keep1 && keep2);
+        }
+
+        [Fact]
+        public void WithNoStarTheLargerPartIsKept()
+        {
+            var info = Cut(-2f);
+            bool keep1, keep2;
+            Decide(info, new Vector2[0], out keep1, out keep2);
+            Assert.True(keep1 != keep2);
+            Assert.Equal(18f, iMath.ShapeArea(keep1 ? info.part1 : info.part2), 3);
+        }
+    }
+}
