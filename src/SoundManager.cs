@@ -80,8 +80,8 @@ public class SoundManager : MonoBehaviour
             }
         }
 
-        // Returns null when no logic manager exists yet, and Play skips null clips.
-        if (Singleton<GameLogicMgr>.HasInstance())
+        // Returns null when no logic manager or level resources exist yet, and Play skips null clips.
+        if (Singleton<GameLogicMgr>.HasInstance() && GameLogicMgr.Instance.res != null)
         {
             return GameLogicMgr.Instance.res.GetAudio(name);
         }

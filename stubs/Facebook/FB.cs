@@ -1,4 +1,4 @@
-// Stand-in for Facebook.Unity.FB (Facebook SDK for Unity): Init succeeds, login signs in a local user whose id is the device id, shares succeed, and the Graph picture is a blank texture.
+// Stand-in for Facebook.Unity.FB (Facebook SDK for Unity): Init succeeds, login signs in a local user whose id is the device id, shares succeed, and the Graph picture is a blank texture. Init and login are written to the console.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,6 +13,7 @@ namespace Facebook.Unity
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
         {
+            Console.WriteLine("[Facebook] FB.Init");
             IsInitialized = true;
             onInitComplete?.Invoke();
         }
@@ -22,6 +23,7 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             AccessToken.CurrentAccessToken = new AccessToken(SystemInfo.deviceUniqueIdentifier);
+            Console.WriteLine("[Facebook] logged in as " + AccessToken.CurrentAccessToken.UserId);
             callback?.Invoke(new Result());
         }
 

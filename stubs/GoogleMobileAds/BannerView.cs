@@ -1,4 +1,4 @@
-// Stand-in for GoogleMobileAds.Api.BannerView (Google Mobile Ads Unity plug-in, v3 API): a load succeeds at once and shows nothing; a destroyed banner raises no more events.
+// Stand-in for GoogleMobileAds.Api.BannerView (Google Mobile Ads Unity plug-in, v3 API): a load succeeds at once and shows nothing; a destroyed banner raises no more events. Requests and destroys are written to the console.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -18,9 +18,10 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
+            Console.WriteLine("[GoogleMobileAds] banner requested");
             MobileAds.Raise(() => { if (!m_Destroyed) OnAdLoaded?.Invoke(this, EventArgs.Empty); });
         }
 
-        public void Destroy() { m_Destroyed = true; }
+        public void Destroy() { m_Destroyed = true; Console.WriteLine("[GoogleMobileAds] banner destroyed"); }
     }
 }

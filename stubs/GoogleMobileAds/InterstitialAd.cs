@@ -1,4 +1,4 @@
-// Stand-in for GoogleMobileAds.Api.InterstitialAd (Google Mobile Ads Unity plug-in, v3 API): a load succeeds at once; showing opens and closes the ad, which then needs a new load.
+// Stand-in for GoogleMobileAds.Api.InterstitialAd (Google Mobile Ads Unity plug-in, v3 API): a load succeeds at once; showing opens and closes the ad, which then needs a new load. Loads and shows are written to the console.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -18,6 +18,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
+            Console.WriteLine("[GoogleMobileAds] interstitial requested");
             MobileAds.Raise(() =>
             {
                 if (m_Destroyed) return;
@@ -30,6 +31,7 @@ namespace GoogleMobileAds.Api
 
         public void Show()
         {
+            Console.WriteLine("[GoogleMobileAds] interstitial shown");
             m_Loaded = false;
             MobileAds.Raise(() =>
             {

@@ -1,4 +1,4 @@
-// Stand-in for GoogleMobileAds.Api.MobileAds (Google Mobile Ads Unity plug-in, v3 API): initialising does nothing; ad events are raised on the main thread in the next frame.
+// Stand-in for GoogleMobileAds.Api.MobileAds (Google Mobile Ads Unity plug-in, v3 API): initialising is written to the console; ad events are raised on the main thread in the next frame.
 using System;
 using UnityEngine;
 
@@ -6,7 +6,7 @@ namespace GoogleMobileAds.Api
 {
     public static class MobileAds
     {
-        public static void Initialize(string appId) { }
+        public static void Initialize(string appId) { Console.WriteLine("[GoogleMobileAds] MobileAds.Initialize " + appId); }
 
         public static void SetiOSAppPauseOnBackground(bool pause) { }
 

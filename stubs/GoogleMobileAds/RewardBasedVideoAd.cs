@@ -1,4 +1,4 @@
-// Stand-in for GoogleMobileAds.Api.RewardBasedVideoAd (Google Mobile Ads Unity plug-in, v3 API): a load succeeds at once; showing plays the video to its end, grants the reward and closes, and then needs a new load.
+// Stand-in for GoogleMobileAds.Api.RewardBasedVideoAd (Google Mobile Ads Unity plug-in, v3 API): a load succeeds at once; showing plays the video to its end, grants the reward and closes, and then needs a new load. Loads, shows and rewards are written to the console.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -21,6 +21,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
+            Console.WriteLine("[GoogleMobileAds] rewarded video requested");
             MobileAds.Raise(() =>
             {
                 m_Loaded = true;
@@ -32,11 +33,13 @@ namespace GoogleMobileAds.Api
 
         public void Show()
         {
+            Console.WriteLine("[GoogleMobileAds] rewarded video shown");
             m_Loaded = false;
             MobileAds.Raise(() =>
             {
                 OnAdOpening?.Invoke(this, EventArgs.Empty);
                 OnAdStarted?.Invoke(this, EventArgs.Empty);
+                Console.WriteLine("[GoogleMobileAds] rewarded video rewarded");
                 OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
                 OnAdClosed?.Invoke(this, EventArgs.Empty);
             });

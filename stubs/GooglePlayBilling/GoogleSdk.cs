@@ -1,4 +1,4 @@
-// Stand-in for the Java class com.game.google.GoogleSdk (the game's Google Play billing plug-in, behind AndroidJavaClass): prices are $0.99, every purchase comes back unpaid unless a test called PayNextPurchase; answers reach the GameObject "_GoogleSdk" in the next frame, as UnitySendMessage would.
+// Stand-in for the Java class com.game.google.GoogleSdk (the game's Google Play billing plug-in, behind AndroidJavaClass): prices are $0.99, every purchase comes back unpaid unless a test called PayNextPurchase; answers reach the GameObject "_GoogleSdk" in the next frame, as UnitySendMessage would; InitPay is written to the console.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +26,7 @@ namespace GooglePlayBilling
         {
             switch (method)
             {
-                case "InitPay": Send("OnInitSuc", ""); break;
+                case "InitPay": Console.WriteLine("[GooglePlayBilling] InitPay"); Send("OnInitSuc", ""); break;
                 case "QueryItem": Query((string)args[0], (AndroidJavaProxy)args[1]); break;
                 case "BuyItem": Buy((string)args[0]); break;
             }

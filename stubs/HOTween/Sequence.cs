@@ -1,18 +1,16 @@
-// Stand-in for Holoville.HOTween.Sequence (HOTween): tweens and intervals played one after another; created paused until Play().
-using System.Collections.Generic;
+// Stand-in for Holoville.HOTween.Sequence (HOTween): tweens and intervals played one after another (on the shared Tweening.Timeline); created paused until Play().
 using Holoville.HOTween.Core;
+using Tweening;
 
 namespace Holoville.HOTween
 {
     public class Sequence : ABSTweenComponent
     {
-        readonly List<ABSTweenComponent> items = new List<ABSTweenComponent>();
-        readonly List<float> starts = new List<float>();
-
         public Sequence() : this(new SequenceParms()) { }
 
         public Sequence(SequenceParms parms)
         {
+            timeline = new Timeline(this);
             playing = false;
             parms.ApplyTo(this);
         }
@@ -20,45 +18,10 @@ namespace Holoville.HOTween
         public float Append(ABSTweenComponent twMember)
         {
             HOTween.Unregister(twMember);
-            twMember.parent = this;
-            items.Add(twMember);
-            starts.Add(duration + twMember.delayLeft);
-            duration += twMember.delayLeft + (float)twMember.FullDuration;
-            twMember.delayLeft = 0f;
+            timeline.Append(twMember);
             return duration;
         }
 
-        public float AppendInterval(float p_duration)
-        {
-            duration += p_duration;
-            return duration;
-        }
-
-        internal override bool TargetGone()
-        {
-            foreach (ABSTweenComponent t in items) if (t.TargetGone()) return true;
-            return false;
-        }
-
-        // Each loop restarts: the nested tweens are first played to the end of the loop, then rewound in reverse order.
-        internal override void Render(int fromLoop, float fromPos, int toLoop, float toPos)
-        {
-            for (int k = fromLoop; k <= toLoop; k++)
-            {
-                if (k > fromLoop) for (int i = items.Count - 1; i >= 0; i--) items[i].Rewind();
-                float at = k == toLoop ? toPos : duration;
-                for (int i = 0; i < items.Count; i++)
-                {
-                    if (at >= starts[i] && !items[i].complete) items[i].Goto(at - starts[i]);
-                    if (!active) return;
-                }
-            }
-        }
-
-        internal override void Rewind()
-        {
-            base.Rewind();
-            for (int i = items.Count - 1; i >= 0; i--) items[i].Rewind();
-        }
+        public float AppendInterval(float p_duration) { duration += p_duration; return duration; }
     }
 }

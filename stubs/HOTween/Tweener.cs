@@ -35,20 +35,7 @@ namespace Holoville.HOTween
             else if (parent == null) HOTween.Overwrite(this);
         }
 
-        void Apply(float t) { foreach (PropTween p in props) p.Apply(t); }
-
-        internal override void Render(int fromLoop, float fromPos, int toLoop, float toPos)
-        {
-            float f = duration <= 0f ? 1f : toPos / duration;
-            if (loopType == LoopType.Yoyo && toLoop % 2 == 1) f = 1f - f;
-            Apply(Easing.Evaluate(ease, f));
-        }
-
-        internal override void Rewind()
-        {
-            base.Rewind();
-            if (started) Apply(Easing.Evaluate(ease, 0f));
-        }
+        internal override void Apply(float easedTime) { foreach (PropTween p in props) p.Apply(easedTime); }
     }
 
     internal sealed class PropTween
