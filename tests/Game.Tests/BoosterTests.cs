@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using GameCore;
@@ -189,17 +188,11 @@ namespace Game.Tests
     }
 
     // The boosters' and bonuses' effects, checked on the game running in this process (InProcessGame), where the board
-    // can be read: a level is entered as its map card does (GameLogicMgr.PlayGame), played by the host's own swipe, tap
-    // and click commands, and left again for the map by the pause popup's exit.
-    [Collection("Engine")]
+    // can be read: a level is entered as its map card does (GameLogicMgr.PlayGame) and played by the host's own swipe,
+    // tap and click commands.
     public class BoosterEffectTests
     {
         static GameController Gc { get { return GameController.active; } }
-
-        static string Swipe(float x1, float y1, float x2, float y2)
-        {
-            return string.Format(CultureInfo.InvariantCulture, "swipe {0} {1} {2} {3} 4", 360 + 128 * x1, 640 + 128 * y1, 360 + 128 * x2, 640 + 128 * y2);
-        }
 
         static string Tap(Vector3 p)
         {
@@ -208,35 +201,13 @@ namespace Game.Tests
 
         static InProcessGame Enter(int levelID, params int[] boosters)
         {
-            var game = InProcessGame.Get();
-            game.Do(() =>
+            var game = InProcessGame.Map();
+            game.Enter(game.Do(() =>
             {
                 foreach (var id in boosters) CSingleton<PlayerData>.Instance.AddItemNum(id, 1);
-                var level = CSingleton<GameDataMgr>.Instance.levelData.items.First(l => l.levelID == levelID);
-                typeof(GameLogicMgr).GetMethod("PlayGame", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Singleton<GameLogicMgr>.Instance, new object[] { level });
-            });
-            for (int i = 0; i < 60 && !game.Do(() => Gc != null && Gc.status == GameStatus.Playing && Gc.touchesEnabled); i++) game.Frames(10);
-            Assert.True(game.Do(() => Gc != null && Gc.status == GameStatus.Playing), game.Screen());
+                return CSingleton<GameDataMgr>.Instance.levelData.items.First(l => l.levelID == levelID);
+            }));
             return game;
-        }
-
-        // Back to the map by the pause popup's exit; when a popup of the level's end covers the pause button, by the same
-        // handler (GameCtrl.OnExitClick) that those popups' exit buttons call.
-        static void Leave(InProcessGame game)
-        {
-            game.Run("click @BtnPause");
-            game.Frames(40);
-            game.Run("click BtnExit");
-            game.Frames(30);
-            if (!game.Screen().Contains("@BtnShop (click)"))
-                game.Do(() =>
-                {
-                    var ui = typeof(GameLogicMgr).Assembly.GetType("GameLogic.UIMgr").GetMethods(BindingFlags.Public | BindingFlags.Static)
-                        .First(m => m.Name == "Get" && !m.IsGenericMethod);
-                    var ctrl = ui.Invoke(null, new object[] { 300 });
-                    ctrl.GetType().GetMethod("OnExitClick").Invoke(ctrl, null);
-                });
-            for (int i = 0; i < 40 && !game.Screen().Contains("@BtnShop (click)"); i++) game.Frames(15);
         }
 
         // Waits (up to 30 s) until the horizontal line at lineY has every star but those skipped on one side of it, at
@@ -263,37 +234,33 @@ namespace Game.Tests
         {
             // Level 25: a bomb star, a score star and a standard star, electric pods at y = -1.
             var game = Enter(25);
-            try
+            Func<Star, bool> isBomb = s => s.type == Star.enType.Bomb;
+            float y = ClearLine(game, () =>
             {
-                Func<Star, bool> isBomb = s => s.type == Star.enType.Bomb;
-                float y = ClearLine(game, () =>
-                {
-                    float b = Gc.starCtrl.stars.First(isBomb).transform.position.y;
-                    return Mathf.Abs(b + 1f) > 0.5f && Mathf.Abs(b) < 3.6f ? b : (float?)null;
-                }, isBomb, 0.9f);
-                int bombs = game.Do(() => CSingleton<PlayerData>.Instance.GetItemById(2002).num);
-                game.Run(Swipe(-2.8f, y, 2.8f, y));
+                float b = Gc.starCtrl.stars.First(isBomb).transform.position.y;
+                return Mathf.Abs(b + 1f) > 0.5f && Mathf.Abs(b) < 3.6f ? b : (float?)null;
+            }, isBomb, 0.9f);
+            int bombs = game.Do(() => CSingleton<PlayerData>.Instance.GetItemById(2002).num);
+            game.Swipe(-2.8f, y, 2.8f, y);
 
-                Bonus bonus = null;
-                for (int i = 0; i < 60 && bonus == null; i++)
-                {
-                    game.Frames(1);
-                    bonus = game.Do(() => UnityEngine.Object.FindObjectsOfType<Bonus>().FirstOrDefault(b => b.gameObject.activeInHierarchy));
-                }
-                Assert.NotNull(bonus);
-                Assert.Equal(BonusType.Bomb, game.Do(() => bonus.type));
-                Assert.Equal(2, game.Do(() => Gc.starCtrl.stars.Count));
-
-                // Half a second on it has grown to full size near the top of its arc; a tap on it uses it: a star explodes, and
-                // no bomb is spent.
-                game.Frames(30);
-                game.Run(Tap(game.Do(() => bonus.transform.position)));
-                game.Frames(60);
-                Assert.Equal(1, game.Do(() => Gc.starCtrl.stars.Count));
-                Assert.False(game.Do(() => bonus.gameObject.activeSelf));
-                Assert.Equal(bombs, game.Do(() => CSingleton<PlayerData>.Instance.GetItemById(2002).num));
+            Bonus bonus = null;
+            for (int i = 0; i < 60 && bonus == null; i++)
+            {
+                game.Frames(1);
+                bonus = game.Do(() => UnityEngine.Object.FindObjectsOfType<Bonus>().FirstOrDefault(b => b.gameObject.activeInHierarchy));
             }
-            finally { Leave(game); }
+            Assert.NotNull(bonus);
+            Assert.Equal(BonusType.Bomb, game.Do(() => bonus.type));
+            Assert.Equal(2, game.Do(() => Gc.starCtrl.stars.Count));
+
+            // Half a second on it has grown to full size near the top of its arc; a tap on it uses it: a star explodes, and
+            // no bomb is spent.
+            game.Frames(30);
+            game.Run(Tap(game.Do(() => bonus.transform.position)));
+            game.Frames(60);
+            Assert.Equal(1, game.Do(() => Gc.starCtrl.stars.Count));
+            Assert.False(game.Do(() => bonus.gameObject.activeSelf));
+            Assert.Equal(bombs, game.Do(() => CSingleton<PlayerData>.Instance.GetItemById(2002).num));
         }
 
         [Fact]
@@ -301,48 +268,40 @@ namespace Game.Tests
         {
             // Level 7: a 5 x 7 board with a pushpin at its centre and two stars.
             var game = Enter(7, 2001);
-            try
-            {
-                // A cut above the pushpin takes the top off.
-                float area = game.Do(() => Gc.boundaryShape.currentArea);
-                ClearLine(game, () => Gc.starCtrl.stars.All(s => s.transform.position.y < 1.7f) ? 2.5f : (float?)null, s => false, 0.8f);
-                game.Run(Swipe(-2.8f, 2.5f, 2.8f, 2.5f));
-                game.Frames(10);
-                float cut = game.Do(() => Gc.boundaryShape.currentArea);
-                Assert.InRange(cut, area - 5.5f, area - 4.5f);
+            // A cut above the pushpin takes the top off.
+            float area = game.Do(() => Gc.boundaryShape.currentArea);
+            ClearLine(game, () => Gc.starCtrl.stars.All(s => s.transform.position.y < 1.7f) ? 2.5f : (float?)null, s => false, 0.8f);
+            game.Swipe(-2.8f, 2.5f, 2.8f, 2.5f);
+            game.Frames(10);
+            float cut = game.Do(() => Gc.boundaryShape.currentArea);
+            Assert.InRange(cut, area - 5.5f, area - 4.5f);
 
-                // A normal slash across the pushpin stops at it.
-                ClearLine(game, () => 0f, s => false, 0.8f);
-                game.Run(Swipe(-2.8f, 0f, 2.8f, 0f));
-                game.Frames(10);
-                Assert.Equal(cut, game.Do(() => Gc.boundaryShape.currentArea));
+            // A normal slash across the pushpin stops at it.
+            ClearLine(game, () => 0f, s => false, 0.8f);
+            game.Swipe(-2.8f, 0f, 2.8f, 0f);
+            game.Frames(10);
+            Assert.Equal(cut, game.Do(() => Gc.boundaryShape.currentArea));
 
-                // A power slash cuts through it.
-                game.Run("click Item_01");
-                Assert.Equal(SlashType.PowerSlash, game.Do(() => Gc.slashType));
-                ClearLine(game, () => 0f, s => false, 0.8f);
-                game.Run(Swipe(-2.8f, 0f, 2.8f, 0f));
-                game.Frames(10);
-                Assert.InRange(game.Do(() => Gc.boundaryShape.currentArea), cut * 0.35f, cut * 0.65f);
-            }
-            finally { Leave(game); }
+            // A power slash cuts through it.
+            game.Run("click Item_01");
+            Assert.Equal(SlashType.PowerSlash, game.Do(() => Gc.slashType));
+            ClearLine(game, () => 0f, s => false, 0.8f);
+            game.Swipe(-2.8f, 0f, 2.8f, 0f);
+            game.Frames(10);
+            Assert.InRange(game.Do(() => Gc.boundaryShape.currentArea), cut * 0.35f, cut * 0.65f);
         }
 
         [Fact]
         public void ZenTimeSlowsTheGameForThreeSeconds()
         {
             var game = Enter(7, 2003);
-            try
-            {
-                game.Run("click Item_03");
-                Assert.Equal(0.3f, game.Do(() => Time.timeScale), 3);
-                game.Frames(150);
-                Assert.Equal(0.3f, game.Do(() => Time.timeScale), 3);
-                game.Frames(90);
-                Assert.Equal(1f, game.Do(() => Time.timeScale), 3);
-                Assert.DoesNotContain("BuddhaTimer", game.Screen());
-            }
-            finally { Leave(game); }
+            game.Run("click Item_03");
+            Assert.Equal(0.3f, game.Do(() => Time.timeScale), 3);
+            game.Frames(150);
+            Assert.Equal(0.3f, game.Do(() => Time.timeScale), 3);
+            game.Frames(90);
+            Assert.Equal(1f, game.Do(() => Time.timeScale), 3);
+            Assert.DoesNotContain("BuddhaTimer", game.Screen());
         }
     }
 }

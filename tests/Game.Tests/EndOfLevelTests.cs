@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using GameCore;
 using GameLogic;
-using Host;
 using UnityEngine;
 using Xunit;
 
@@ -162,16 +161,16 @@ namespace Game.Tests
 
     // The rules under those jobs, on the game running in this process (InProcessGame); each test puts back what it
     // changed.
-    [Collection("Engine")]
     public class EndOfLevelRuleTests
     {
+        readonly InProcessGame game = InProcessGame.Map();
         static readonly FieldInfo Active = typeof(GameController).GetField("_active", BindingFlags.NonPublic | BindingFlags.Static);
 
         static PlayerData Player { get { return CSingleton<PlayerData>.Instance; } }
 
         // Runs work with a level's controller (not started) holding a level with that many score stars, and with no
         // level record yet; the records, the coins and the controller are put back afterwards.
-        static void WithLevel(InProcessGame game, int levelID, int scoreStars, Action<GameController> work)
+        void WithLevel(int levelID, int scoreStars, Action<GameController> work)
         {
             game.Do(() =>
             {
@@ -199,8 +198,7 @@ namespace Game.Tests
         [Fact]
         public void TheStarRatingCountsTheSlicedScoreStarsAndCoinsPayOnlyForABetterRecord()
         {
-            var game = InProcessGame.Get();
-            WithLevel(game, 1, 2, gc =>
+            WithLevel(1, 2, gc =>
             {
                 var keeper = new NewScoreKeeper();
                 // Of three stars, those the level has no score star for come free: 2 score stars, none sliced, 1 star.
@@ -239,7 +237,6 @@ namespace Game.Tests
         [Fact]
         public void SaveMeByVideoIsOfferedTwiceALevelADayAndTheCountersStartOverNextDay()
         {
-            var game = InProcessGame.Get();
             game.Do(() =>
             {
                 var records = Player.data.lvMap;
@@ -287,13 +284,12 @@ namespace Game.Tests
         [Fact]
         public void AWonLevelsRecordIsSavedAndTheMapReadsItBack()
         {
-            var game = InProcessGame.Get();
             var data = game.Do(() => Player.data);
             try
             {
                 // Won with 2 of 3 stars (one of two score stars sliced), then saved and read back as a new start does.
                 string saved = null;
-                WithLevel(game, 1, 2, gc =>
+                WithLevel(1, 2, gc =>
                 {
                     var keeper = new NewScoreKeeper();
                     keeper.AddNumStar();
@@ -309,10 +305,8 @@ namespace Game.Tests
                 Assert.Equal(4, back.maxCombo);
                 Assert.Equal(1, game.Do(() => Player.data.GetMaxPassLv()));
 
-                // The map's chapter 1: level 1 with its two stars, level 2 open, level 3 closed.
-                if (game.Do(() => GameRunner.FindNode("@btnClose") != null)) game.Run("click @btnClose");
-                if (!game.Screen().Contains("== canvas_map")) { game.Do(() => Singleton<GameStateMgr>.Instance.GotoState("MapState")); game.Frames(60); }
-                if (game.Screen().Contains("@Levels")) game.Run("click @BtnBack2Chapter");
+                // The map entered afresh shows it in chapter 1: level 1 with its two stars, level 2 open, level 3 closed.
+                game.ToMap();
                 game.Run("click @Item_chapter_tpl(Clone)");
                 game.Frames(30);
                 var map = game.Screen();
@@ -323,11 +317,7 @@ namespace Game.Tests
                 Assert.Contains("Open", EndOfLevelTests.LevelCard(map, 2));
                 Assert.Contains("Close", EndOfLevelTests.LevelCard(map, 3));
             }
-            finally
-            {
-                game.Do(() => { Player.data = data; Player.Save(); });
-                if (game.Screen().Contains("@Levels")) game.Run("click @BtnBack2Chapter");
-            }
+            finally { game.Do(() => { Player.data = data; Player.Save(); }); }
         }
     }
 }

@@ -100,19 +100,18 @@ namespace Game.Tests
         }
     }
 
-    // The cut's rules, in process, through the game's own shape (DynamicShape), geometry (iMath) and GameWrapper code:
-    // a chord splits the board in two, the side with the stars is kept, and stars on both sides refuse the cut.
-    [Collection("Engine")]
+    // The cut's rules, on the game in this process, through the game's own shape (DynamicShape), geometry (iMath) and
+    // GameWrapper code: a chord splits the board in two, the side with the stars is kept, and stars on both sides refuse
+    // the cut.
     public class LevelCutRuleTests : IDisposable
     {
+        readonly InProcessGame game = InProcessGame.Map();
         readonly List<GameObject> m_Made = new List<GameObject>();
-
-        public LevelCutRuleTests() { TestEngine.Init(); }
 
         public void Dispose()
         {
-            foreach (var go in m_Made) UnityEngine.Object.Destroy(go);
-            EngineHost.RunFrame();
+            game.Do(() => { foreach (var go in m_Made) UnityEngine.Object.Destroy(go); });
+            game.Frames(1);
         }
 
         GameObject Make(string name, bool active = true)
@@ -126,72 +125,69 @@ namespace Game.Tests
         // A 3 x 8 board (clockwise, as the levels are written) and a horizontal cut through it at height y.
         SliceInfo Cut(float y)
         {
-            var points = new[]
+            return game.Do(() =>
             {
-                new ShapePoint(-1.5f, -4f, ShapePointType.Normal, 0), new ShapePoint(-1.5f, 4f, ShapePointType.Normal, 1),
-                new ShapePoint(1.5f, 4f, ShapePointType.Normal, 2), new ShapePoint(1.5f, -4f, ShapePointType.Normal, 3),
-            };
-            var shape = Make("Shape").AddComponent<DynamicShape>();
-            shape.Init(points, new Material[3], new MeshCreatorSettings(0.01f, 0.99f));
-            var hits = new List<IntersectionPoint>();
-            shape.GetSegmentIntersectionPoints(new Vector2(-3f, y), new Vector2(3f, y), ref hits);
-            Assert.Equal(2, hits.Count);
-            SliceInfo info;
-            Assert.True(shape.GetSlices(hits[0], hits[1], out info));
-            return info;
+                var points = new[]
+                {
+                    new ShapePoint(-1.5f, -4f, ShapePointType.Normal, 0), new ShapePoint(-1.5f, 4f, ShapePointType.Normal, 1),
+                    new ShapePoint(1.5f, 4f, ShapePointType.Normal, 2), new ShapePoint(1.5f, -4f, ShapePointType.Normal, 3),
+                };
+                var shape = Make("Shape").AddComponent<DynamicShape>();
+                shape.Init(points, new Material[3], new MeshCreatorSettings(0.01f, 0.99f));
+                var hits = new List<IntersectionPoint>();
+                shape.GetSegmentIntersectionPoints(new Vector2(-3f, y), new Vector2(3f, y), ref hits);
+                Assert.Equal(2, hits.Count);
+                SliceInfo info;
+                Assert.True(shape.GetSlices(hits[0], hits[1], out info));
+                return info;
+            });
         }
 
         // Which parts GameWrapper would keep with stars at these points.
-        void Decide(SliceInfo info, Vector2[] stars, out bool keepPart1, out bool keepPart2)
+        (bool, bool) Decide(SliceInfo info, params Vector2[] stars)
         {
-            // The wrapper reads the level's objects through GameController.active; an inactive one holds them here.
-            var gc = Make("GameController", false).AddComponent<GameController>();
-            var active = typeof(GameController).GetField("_active", BindingFlags.NonPublic | BindingFlags.Static);
-            active.SetValue(null, gc);
-            gc.starCtrl = new StarController();
-            gc.flameCtrl = new FlamethrowerController();
-            gc.podCtrl = new ElectricPodController();
-            gc.winBladeCtrl = new WindBladeController();
-            foreach (var p in stars)
+            return game.Do(() =>
             {
-                var star = Make("Star", false).AddComponent<Star>();
-                typeof(MoveableObject).GetField("_position", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(star, (Vector3)p);
-                gc.starCtrl.AddStar(star);
-            }
-            var args = new object[] { new List<Star>(), info.part1, info.part2, false, false };
-            try
-            {
-                typeof(GameWrapper).GetMethod("DecideToRemaningPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new GameWrapper(), args);
-            }
-            finally { active.SetValue(null, null); }
-            keepPart1 = (bool)args[3];
-            keepPart2 = (bool)args[4];
-        }
-
-        [Fact]
-        public void ACutSplitsTheBoardIntoTwoPartsThatMakeItsArea()
-        {
-            var info = Cut(3f);
-            float a1 = iMath.ShapeArea(info.part1), a2 = iMath.ShapeArea(info.part2);
-            Assert.Equal(24f, a1 + a2, 3);
-            Assert.Equal(3f, Mathf.Min(a1, a2), 3);
-            Assert.Equal(21f, Mathf.Max(a1, a2), 3);
+                // The wrapper reads the level's objects through GameController.active; an inactive one holds them here.
+                var gc = Make("GameController", false).AddComponent<GameController>();
+                var active = typeof(GameController).GetField("_active", BindingFlags.NonPublic | BindingFlags.Static);
+                var was = active.GetValue(null);
+                active.SetValue(null, gc);
+                gc.starCtrl = new StarController();
+                gc.flameCtrl = new FlamethrowerController();
+                gc.podCtrl = new ElectricPodController();
+                gc.winBladeCtrl = new WindBladeController();
+                foreach (var p in stars)
+                {
+                    var star = Make("Star", false).AddComponent<Star>();
+                    typeof(MoveableObject).GetField("_position", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(star, (Vector3)p);
+                    gc.starCtrl.AddStar(star);
+                }
+                var args = new object[] { new List<Star>(), info.part1, info.part2, false, false };
+                try
+                {
+                    typeof(GameWrapper).GetMethod("DecideToRemaningPart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new GameWrapper(), args);
+                }
+                finally { active.SetValue(null, was); }
+                return ((bool)args[3], (bool)args[4]);
+            });
         }
 
         [Fact]
         public void TheSideWithTheStarsIsKept()
         {
-            // The star is in the small top part: that part stays, though it is the smaller one.
+            // The cut splits the board in two parts that make its area; the star is in the small top part: that part
+            // stays, though it is the smaller one.
             var info = Cut(3f);
-            bool keep1, keep2;
-            Decide(info, new[] { new Vector2(0f, 3.5f) }, out keep1, out keep2);
+            Assert.Equal(24f, iMath.ShapeArea(info.part1) + iMath.ShapeArea(info.part2), 3);
+            var (keep1, keep2) = Decide(info, new Vector2(0f, 3.5f));
             Assert.True(keep1 != keep2);
             var kept = keep1 ? info.part1 : info.part2;
             Assert.True(iMath.PointInPolygon(new Vector2(0f, 3.5f), kept));
             Assert.Equal(3f, iMath.ShapeArea(kept), 3);
 
             // With the star below the cut, the big part stays and the top 3 of 24 is what the cut removes.
-            Decide(info, new[] { new Vector2(0f, 0f) }, out keep1, out keep2);
+            (keep1, keep2) = Decide(info, new Vector2(0f, 0f));
             Assert.True(keep1 != keep2);
             Assert.Equal(21f, iMath.ShapeArea(keep1 ? info.part1 : info.part2), 3);
         }
@@ -199,9 +195,7 @@ namespace Game.Tests
         [Fact]
         public void ACutWithStarsOnBothSidesIsRefused()
         {
-            var info = Cut(0f);
-            bool keep1, keep2;
-            Decide(info, new[] { new Vector2(0f, 2f), new Vector2(0f, -2f) }, out keep1, out keep2);
+            var (keep1, keep2) = Decide(Cut(0f), new Vector2(0f, 2f), new Vector2(0f, -2f));
             Assert.True(keep1 && keep2);
         }
 
@@ -209,8 +203,7 @@ namespace Game.Tests
         public void WithNoStarTheLargerPartIsKept()
         {
             var info = Cut(-2f);
-            bool keep1, keep2;
-            Decide(info, new Vector2[0], out keep1, out keep2);
+            var (keep1, keep2) = Decide(info);
             Assert.True(keep1 != keep2);
             Assert.Equal(18f, iMath.ShapeArea(keep1 ? info.part1 : info.part2), 3);
         }

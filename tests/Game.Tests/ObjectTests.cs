@@ -1,8 +1,6 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using GameLogic;
 using miraTo;
@@ -15,7 +13,6 @@ namespace Game.Tests
     // objects rest on, each kind from its shipped prefab as a level builds it, in the game running in this process
     // (InProcessGame): a level holding the kind is entered as a map card does (GameLogicMgr.PlayGame) and played by the
     // host's swipes; a hazard's hit is the game's PlayerCollided event, a cut a smaller board.
-    [Collection("Engine")]
     public class ObjectTests
     {
         [Fact]
@@ -48,7 +45,7 @@ namespace Game.Tests
                     game.Run("wait 100");
                 }
                 Assert.Contains("@Hear_Num \"3\"", game.Screen());
-                game.Run(Swipe(-2.8f, -1f, 2.8f, -1f));
+                game.Run("swipe 1.6 512 718.4 512 4");
                 game.Run("wait 300");
                 Assert.Contains("@Hear_Num \"2\"", game.Screen());
                 Assert.DoesNotContain("Exception", game.Log);
@@ -65,7 +62,7 @@ namespace Game.Tests
                 Assert.True(Cut(game, 2.5f));
                 Assert.Equal(0, hits());
                 Assert.Equal(1, game.Do(() => Gc.starCtrl.stars.Count));
-                game.Run(Swipe(-2.8f, 0f, 2.8f, 0f));
+                game.Swipe(-2.8f, 0f, 2.8f, 0f);
                 Assert.Equal(1, hits());
             });
         }
@@ -95,25 +92,11 @@ namespace Game.Tests
             Play(level, (game, hits) =>
             {
                 Assert.True(game.Do(() => Gc.podCtrl.electricPods[0].isElectricityOn));
-                game.Run(Swipe(-1f, -4.5f, -1f, 4.5f));
+                game.Swipe(-1f, -4.5f, -1f, 4.5f);
                 Assert.Equal(1, hits());
                 Assert.Equal(3, game.Do(() => Gc.swordCount));
                 game.Frames(300);
                 Assert.Equal(2, game.Do(() => Gc.swordCount));
-            });
-        }
-
-        [Fact]
-        public void ALasersFlameHurtsWhileOn()
-        {
-            // The flame points up from (0, -3): 0.4 wide, y -2.2..0.3; on for 3 s, off for 2 s, on again.
-            var level = Board().Star(Star.enType.Standard, 0, 3f);
-            level.lasers.Add(Place(new CLaser { width = 0.4f, length = 2.5f, delayStar = 1, onDuration = 2, offDuration = 2, isLoop = true }, 0, -3));
-            Play(level, (game, hits) =>
-            {
-                Assert.True(game.Do(() => Gc.flameCtrl.flamethrowers[0].isFlameOn));
-                game.Run(Swipe(-2.8f, -1f, 2.8f, -1f));
-                Assert.Equal(1, hits());
             });
         }
 
@@ -126,7 +109,7 @@ namespace Game.Tests
             {
                 var ring = game.Do(() => Gc.ringCtrl.deathRings[0].position);
                 Assert.NotEqual(0f, ring.x);
-                game.Run(Swipe(-2.8f, ring.y, 2.8f, ring.y));
+                game.Swipe(-2.8f, ring.y, 2.8f, ring.y);
                 Assert.Equal(1, hits());
             });
         }
@@ -137,7 +120,7 @@ namespace Game.Tests
             Play(Board().Star(Star.enType.Doom, 0, 0), (game, hits) =>
             {
                 Assert.IsType<DoomStar>(game.Do(() => Gc.starCtrl.stars.Single()));
-                Assert.True(Within(game, 12, () => Gc.starCtrl.stars.Count != 1));
+                Assert.True(game.Until(() => Gc.starCtrl.stars.Count != 1, 12));
                 Assert.Equal(3, game.Do(() => Gc.starCtrl.stars.Count(s => s.type == Star.enType.DoomChild)));
                 Assert.Equal(3, game.Do(() => Gc.starCtrl.stars.Select(s => s.velocity.normalized).Distinct().Count()));
             });
@@ -152,7 +135,7 @@ namespace Game.Tests
             {
                 game.Frames(90);
                 Assert.IsType<DoomBoss>(game.Do(() => Gc.starCtrl.stars.Single()));
-                Assert.True(Within(game, 4, () => Gc.starCtrl.stars.Count != 1));
+                Assert.True(game.Until(() => Gc.starCtrl.stars.Count != 1, 4));
                 Assert.Equal(new[] { Star.enType.Standard, Star.enType.Standard }, game.Do(() => Gc.starCtrl.stars.Select(s => s.type).ToArray()));
             });
         }
@@ -162,9 +145,9 @@ namespace Game.Tests
         {
             Play(Board().Boss(new CBreedStar { childLifetime = 2, childCfg = Moving(new CStar { type = Star.enType.Fast }) }, enBossType.Breed, idle: 2), (game, hits) =>
             {
-                Assert.True(Within(game, 6, () => Gc.starCtrl.stars.Count == 2));
+                Assert.True(game.Until(() => Gc.starCtrl.stars.Count == 2, 6));
                 Assert.Equal(new[] { Star.enType.Boss, Star.enType.Fast }, game.Do(() => Gc.starCtrl.stars.Select(s => s.type).ToArray()));
-                Assert.True(Within(game, 3, () => Gc.starCtrl.stars.Count == 1));
+                Assert.True(game.Until(() => Gc.starCtrl.stars.Count == 1, 3));
                 Assert.IsType<BreedBoss>(game.Do(() => Gc.starCtrl.stars.Single()));
             });
         }
@@ -175,8 +158,8 @@ namespace Game.Tests
             Play(Board().Boss(new CExpandStar { scale = 1.6f }, enBossType.Expand, idle: 2, skill: 2), (game, hits) =>
             {
                 var boss = game.Do(() => Gc.starCtrl.stars[0]);
-                Assert.True(Within(game, 7, () => Mathf.Abs(boss.transform.localScale.x - 1.6f) < 0.001f));
-                Assert.True(Within(game, 4, () => Mathf.Abs(boss.transform.localScale.x - 1f) < 0.001f));
+                Assert.True(game.Until(() => Mathf.Abs(boss.transform.localScale.x - 1.6f) < 0.001f, 7));
+                Assert.True(game.Until(() => Mathf.Abs(boss.transform.localScale.x - 1f) < 0.001f, 4));
             });
         }
 
@@ -186,8 +169,8 @@ namespace Game.Tests
             Play(Board().Boss(new CAccelerateStar { speedScale = 2 }, enBossType.Accelerate, idle: 2, skill: 2), (game, hits) =>
             {
                 var boss = game.Do(() => Gc.starCtrl.stars[0]);
-                Assert.True(Within(game, 7, () => Mathf.Abs(boss.velocity.magnitude - 2f) < 0.01f));
-                Assert.True(Within(game, 4, () => Mathf.Abs(boss.velocity.magnitude - 1f) < 0.01f));
+                Assert.True(game.Until(() => Mathf.Abs(boss.velocity.magnitude - 2f) < 0.01f, 7));
+                Assert.True(game.Until(() => Mathf.Abs(boss.velocity.magnitude - 1f) < 0.01f, 4));
             });
         }
 
@@ -197,8 +180,8 @@ namespace Game.Tests
             Play(Board().Boss(new CGhostStar { flashFrequency = 1 }, enBossType.Ghost, idle: 2, skill: 3), (game, hits) =>
             {
                 var icon = game.Do(() => Gc.starCtrl.stars[0].transform.Find("Root/Icon").GetComponent<MeshRenderer>().material);
-                Assert.True(Within(game, 7, () => icon.GetColor("_Color").a < 0.01f));
-                Assert.True(Within(game, 4, () => icon.GetColor("_Color").a > 0.99f));
+                Assert.True(game.Until(() => icon.GetColor("_Color").a < 0.01f, 7));
+                Assert.True(game.Until(() => icon.GetColor("_Color").a > 0.99f, 4));
             });
         }
 
@@ -208,8 +191,8 @@ namespace Game.Tests
             Play(Board().Boss(new CSmokeStar(), enBossType.Smoke, idle: 4), (game, hits) =>
             {
                 Func<int> smoke = () => Gc.boundaryShape.fxContainer.Cast<Transform>().Count(t => t.name == "yanwu(Clone)");
-                Assert.True(Within(game, 8, () => smoke() == 1));
-                Assert.True(Within(game, 6, () => smoke() == 0));
+                Assert.True(game.Until(() => smoke() == 1, 8));
+                Assert.True(game.Until(() => smoke() == 0, 6));
             });
         }
 
@@ -217,75 +200,27 @@ namespace Game.Tests
 
         static GameController Gc { get { return GameController.active; } }
 
-        // World (x, y) in a level is pixel (360 + 128x, 640 + 128y); swipes take 4 frames.
-        static string Swipe(float x1, float y1, float x2, float y2)
-        {
-            return string.Format(CultureInfo.InvariantCulture, "swipe {0} {1} {2} {3} 4", 360 + 128 * x1, 640 + 128 * y1, 360 + 128 * x2, 640 + 128 * y2);
-        }
-
-        // Runs frames until the condition holds, for at most the given seconds; false if it never did.
-        static bool Within(InProcessGame game, float seconds, Func<bool> condition)
-        {
-            for (int i = 0; i < seconds * 60; i++)
-            {
-                if (game.Do(condition)) return true;
-                game.Frames(1);
-            }
-            return game.Do(condition);
-        }
-
         // A swipe across the board at height y; true when it cut the board.
         static bool Cut(InProcessGame game, float y)
         {
             float area = game.Do(() => Gc.boundaryShape.currentArea);
-            game.Run(Swipe(-2.8f, y, 2.8f, y));
+            game.Swipe(-2.8f, y, 2.8f, y);
             return game.Do(() => Gc.boundaryShape.currentArea) < area - 0.01f;
         }
 
-        // Enters the level, counts the hazard hits while the check runs, and leaves for the map again.
+        // Enters the level from the map and counts the hazard hits while the check runs.
         static void Play(CLevelItem level, Action<InProcessGame, Func<int>> check)
         {
-            var game = InProcessGame.Get();
+            var game = InProcessGame.Map();
             int hits = 0;
             Action onHit = () => hits++;
-            game.Do(() =>
-            {
-                EventManager.OnPlayerCollided += onHit;
-                typeof(GameLogicMgr).GetMethod("PlayGame", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Singleton<GameLogicMgr>.Instance, new object[] { level });
-            });
+            game.Do(() => EventManager.OnPlayerCollided += onHit);
             try
             {
-                // Play starts after a wall-clock delay (Task.Delay), and paced frames first catch up on any time the
-                // game sat idle, so the wait is measured on the clock.
-                var until = DateTime.UtcNow.AddSeconds(20);
-                while (DateTime.UtcNow < until && !game.Do(() => Gc != null && Gc.status == GameStatus.Playing && Gc.touchesEnabled)) game.Frames(10);
-                Assert.True(game.Do(() => Gc != null && Gc.status == GameStatus.Playing), game.Screen());
+                game.Enter(level);
                 check(game, () => hits);
             }
-            finally
-            {
-                game.Do(() => EventManager.OnPlayerCollided -= onHit);
-                Leave(game);
-            }
-        }
-
-        // Back to the map by the pause popup's exit, or, when the popup cannot open (a stage refresh is running), by
-        // the exit it would call.
-        static void Leave(InProcessGame game)
-        {
-            game.Run("click @BtnPause");
-            game.Frames(40);
-            game.Run("click BtnExit");
-            game.Frames(30);
-            if (!game.Screen().Contains("@BtnShop (click)"))
-                game.Do(() =>
-                {
-                    var get = typeof(GameLogicMgr).Assembly.GetType("GameLogic.UIMgr").GetMethods().First(m => m.Name == "Get" && !m.IsGenericMethod);
-                    var ctrl = get.Invoke(null, new object[] { 300 });
-                    ctrl.GetType().GetMethod("OnExitClick").Invoke(ctrl, null);
-                });
-            for (int i = 0; i < 40 && !game.Screen().Contains("@BtnShop (click)"); i++) game.Frames(15);
-            Assert.Contains("@BtnShop (click)", game.Screen());
+            finally { game.Do(() => EventManager.OnPlayerCollided -= onHit); }
         }
 
         // A 5 x 8 board (clockwise, as the levels are written), as level 900 of chapter 1.

@@ -1,48 +1,29 @@
 using System;
 using GameCore;
 using GameLogic;
-using UnityEngine;
 using Xunit;
 using Json = TinyJson.JSON;
 
 namespace Game.Tests
 {
-    // The save data's rules, called on the game's own classes in this process.
-    [Collection("Engine")]
+    // The save: the job from the host, then its rules on the game's own classes in this process, on a new player's save.
     public class PlayerDataTests
     {
-        static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
-        // A server time that the game's clock (TimeManager) reports from now on.
-        static void SetServerTime(int unixSeconds)
-        {
-            TimeManager.m_curServerTimeStamp = unixSeconds;
-            TimeManager.m_nLastSyncBootTime = Environment.TickCount;
-        }
-
         // 02:00 local time on a fixed day, as Unix seconds.
-        static int LocalEarlyMorning()
-        {
-            return (int)(new DateTime(2026, 3, 10, 2, 0, 0, DateTimeKind.Local).ToUniversalTime() - Epoch).TotalSeconds;
-        }
+        static int LocalEarlyMorning() { return InProcessGame.Local(10, 2); }
 
         // The daily reset moment: one second past the next local midnight.
         static int NextReset(int unixSeconds)
         {
-            DateTime local = Epoch.AddSeconds(unixSeconds).ToLocalTime();
-            return (int)(new DateTime(local.Year, local.Month, local.Day, 0, 0, 0, DateTimeKind.Local).AddDays(1).ToUniversalTime() - Epoch).TotalSeconds + 1;
+            return (int)new DateTimeOffset(DateTimeOffset.FromUnixTimeSeconds(unixSeconds).LocalDateTime.Date.AddDays(1)).ToUnixTimeSeconds() + 1;
         }
 
-        static PlayerData NewPlayer(int serverTime)
+        // Runs the check on the game in this process with a new player's save made at that server time, then puts the
+        // game's own save back.
+        static void WithNewPlayer(int serverTime, Action<PlayerData> check)
         {
-            TestEngine.Init();
-            SetServerTime(serverTime);
-            PlayerData player = CSingleton<PlayerData>.Instance;
-            player.data = new SvrData();
-            player.data.Check();
-            player.login = true;
-            player.lastSaveTime = Time.time;
-            return player;
+            var game = InProcessGame.Map();
+            using (game.NewSave(serverTime)) game.Do(() => check(CSingleton<PlayerData>.Instance));
         }
 
         // The job from the host: play logs in (the waiting screen, then the map state); a new start on the same data
@@ -82,99 +63,105 @@ namespace Game.Tests
         [Fact]
         public void ASavedPlayerReadsBackTheSameThroughLocalLogin()
         {
-            PlayerData player = NewPlayer(LocalEarlyMorning());
-            Assert.Equal(5, player.GetItemById(1001).num);
-            Assert.Equal(50, player.GetItemById(1002).num);
-            Assert.False(player.IsNoAD());
+            WithNewPlayer(LocalEarlyMorning(), player =>
+            {
+                Assert.Equal(5, player.GetItemById(1001).num);
+                Assert.Equal(50, player.GetItemById(1002).num);
+                Assert.False(player.IsNoAD());
 
-            int updates = 0;
-            Action onUpdate = () => updates++;
-            CSingleton<EventRouter>.Instance.AddEventHandler(EventID.ON_ITEM_UPDATE, onUpdate);
-            bool failed = false;
-            player.AddItemNum(1002, 25);
-            player.UseItem(2001, 1);
-            player.UseItem(2002, 5, null, () => failed = true);
-            player.AddItemNum(3001, 1);
-            CSingleton<EventRouter>.Instance.RemoveEventHandler(EventID.ON_ITEM_UPDATE, onUpdate);
-            player.data.GetLvDataByID(3).isPass = true;
-            player.data.GetLvDataByID(3).maxStar = 2;
-            player.Save();
-            Assert.Equal(3, updates);
-            Assert.True(failed);
+                int updates = 0;
+                Action onUpdate = () => updates++;
+                CSingleton<EventRouter>.Instance.AddEventHandler(EventID.ON_ITEM_UPDATE, onUpdate);
+                bool failed = false;
+                player.AddItemNum(1002, 25);
+                player.UseItem(2001, 1);
+                player.UseItem(2002, 5, null, () => failed = true);
+                player.AddItemNum(3001, 1);
+                CSingleton<EventRouter>.Instance.RemoveEventHandler(EventID.ON_ITEM_UPDATE, onUpdate);
+                player.data.GetLvDataByID(3).isPass = true;
+                player.data.GetLvDataByID(3).maxStar = 2;
+                player.Save();
+                Assert.Equal(3, updates);
+                Assert.True(failed);
 
-            string saved = Json.JSONWriter.ToJson(player.data);
-            player.data = null;
-            player.login = false;
-            Assert.True(player.LocalLogin());
+                string saved = Json.JSONWriter.ToJson(player.data);
+                player.data = null;
+                player.login = false;
+                Assert.True(player.LocalLogin());
 
-            Assert.True(player.login);
-            Assert.Equal(saved, Json.JSONWriter.ToJson(player.data));
-            Assert.Equal(75, player.GetItemById(1002).num);
-            Assert.Equal(0, player.GetItemById(2001).num);
-            Assert.Equal(1, player.GetItemById(2002).num);
-            Assert.True(player.IsNoAD());
-            Assert.Equal(3, player.data.GetMaxPassLv());
+                Assert.True(player.login);
+                Assert.Equal(saved, Json.JSONWriter.ToJson(player.data));
+                Assert.Equal(75, player.GetItemById(1002).num);
+                Assert.Equal(0, player.GetItemById(2001).num);
+                Assert.Equal(1, player.GetItemById(2002).num);
+                Assert.True(player.IsNoAD());
+                Assert.Equal(3, player.data.GetMaxPassLv());
+            });
         }
 
         [Fact]
         public void DailyCountersResetOncePastTheNextResetMoment()
         {
             int now = LocalEarlyMorning();
-            PlayerData player = NewPlayer(now);
-            DailyData daily = player.data.dailyData;
-            Assert.Equal(NextReset(now), daily.timestamp);
-            Assert.Equal(3, daily.addEnergyUseVideo);
+            WithNewPlayer(now, player =>
+            {
+                DailyData daily = player.data.dailyData;
+                Assert.Equal(NextReset(now), daily.timestamp);
+                Assert.Equal(3, daily.addEnergyUseVideo);
 
-            daily.seeVideo = 2;
-            daily.addEnergyUseVideo = 1;
-            daily.gift.Add(1);
-            SetServerTime(daily.timestamp - 1);
-            daily.Check();
-            Assert.Equal(2, daily.seeVideo);
-            Assert.Equal(new[] { 1 }, daily.gift);
+                daily.seeVideo = 2;
+                daily.addEnergyUseVideo = 1;
+                daily.gift.Add(1);
+                InProcessGame.SetServerTime(daily.timestamp - 1);
+                daily.Check();
+                Assert.Equal(2, daily.seeVideo);
+                Assert.Equal(new[] { 1 }, daily.gift);
 
-            int later = daily.timestamp + 1;
-            SetServerTime(later);
-            daily.Check();
-            Assert.Equal(0, daily.seeVideo);
-            Assert.Equal(3, daily.addEnergyUseVideo);
-            Assert.Empty(daily.gift);
-            Assert.Equal(NextReset(later), daily.timestamp);
-            Assert.True(daily.timestamp > later);
+                int later = daily.timestamp + 1;
+                InProcessGame.SetServerTime(later);
+                daily.Check();
+                Assert.Equal(0, daily.seeVideo);
+                Assert.Equal(3, daily.addEnergyUseVideo);
+                Assert.Empty(daily.gift);
+                Assert.Equal(NextReset(later), daily.timestamp);
+                Assert.True(daily.timestamp > later);
 
-            daily.seeVideo = 1;
-            SetServerTime(later + 3600 * 12);
-            daily.Check();
-            Assert.Equal(1, daily.seeVideo);
+                daily.seeVideo = 1;
+                InProcessGame.SetServerTime(later + 3600 * 12);
+                daily.Check();
+                Assert.Equal(1, daily.seeVideo);
+            });
         }
 
         [Fact]
         public void EnergyRefillsOneEachPeriodUpToItsMax()
         {
             int now = LocalEarlyMorning();
-            PlayerData player = NewPlayer(now);
-            ItemData energy = player.GetItemById(1001);
-            Assert.Equal(5, energy.maxNum);
-            int period = (int)PlayerData.Period;
+            WithNewPlayer(now, player =>
+            {
+                ItemData energy = player.GetItemById(1001);
+                Assert.Equal(5, energy.maxNum);
+                int period = (int)PlayerData.Period;
 
-            energy.SetNum(2);
-            energy.lastProductTime = now - 2 * period - 10;
-            player.lastUpdateTime = -10f;
-            CSingleton<HotfixMgr>.Instance.Update();
-            Assert.Equal(4, energy.num);
-            Assert.Equal(now - 10, energy.lastProductTime);
+                energy.SetNum(2);
+                energy.lastProductTime = now - 2 * period - 10;
+                player.lastUpdateTime = -10f;
+                CSingleton<HotfixMgr>.Instance.Update();
+                Assert.Equal(4, energy.num);
+                Assert.Equal(now - 10, energy.lastProductTime);
 
-            energy.lastProductTime = now - 5 * period;
-            player.lastUpdateTime = -10f;
-            CSingleton<HotfixMgr>.Instance.Update();
-            Assert.Equal(5, energy.num);
-            Assert.Equal(now, energy.lastProductTime);
+                energy.lastProductTime = now - 5 * period;
+                player.lastUpdateTime = -10f;
+                CSingleton<HotfixMgr>.Instance.Update();
+                Assert.Equal(5, energy.num);
+                Assert.Equal(now, energy.lastProductTime);
 
-            SetServerTime(now + 3 * period);
-            player.lastUpdateTime = -10f;
-            CSingleton<HotfixMgr>.Instance.Update();
-            Assert.Equal(5, energy.num);
-            Assert.Equal(now + 3 * period, energy.lastProductTime);
+                InProcessGame.SetServerTime(now + 3 * period);
+                player.lastUpdateTime = -10f;
+                CSingleton<HotfixMgr>.Instance.Update();
+                Assert.Equal(5, energy.num);
+                Assert.Equal(now + 3 * period, energy.lastProductTime);
+            });
         }
     }
 }

@@ -165,76 +165,59 @@ namespace Game.Tests
         }
     }
 
-    // The rules under those jobs, called on the game's own classes in this process. They keep off the engine set-up
-    // (TestEngine.Init) and the asset loader, which the in-process game (InProcessGame) must be the first to use; the
-    // language rule runs on that game, and each test puts back what it changed.
-    [Collection("Engine")]
+    // The rules under those jobs, on the game in this process; each test puts back what it changed.
     public class SigninSettingsRuleTests
     {
-        static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        readonly InProcessGame game = InProcessGame.Map();
 
-        static int Local(int day, int hour, int minute = 0, int second = 0)
-        {
-            return (int)(new DateTime(2026, 3, day, hour, minute, second, DateTimeKind.Local).ToUniversalTime() - Epoch).TotalSeconds;
-        }
-
-        static void SetServerTime(int unixSeconds)
-        {
-            TimeManager.m_curServerTimeStamp = unixSeconds;
-            TimeManager.m_nLastSyncBootTime = Environment.TickCount;
-        }
+        static int Local(int day, int hour, int minute = 0, int second = 0) { return InProcessGame.Local(day, hour, minute, second); }
+        static void SetServerTime(int unixSeconds) { InProcessGame.SetServerTime(unixSeconds); }
 
         [Fact]
         public void SignInOpensOncePerLocalDayAndTheStreakWrapsOrBreaks()
         {
-            int stamp = TimeManager.m_curServerTimeStamp, boot = TimeManager.m_nLastSyncBootTime;
-            CSingleton<PlayerData>.Instance.lastSaveTime = Time.time;
-            try
-            {
-                var singin = new SinginData();
-                SetServerTime(0);
-                Assert.False(singin.IsEnableSingin());
-
-                // Claimed at any hour, the next claim opens at the next local midnight, not before.
-                foreach (int hour in new[] { 0, 9, 16, 20, 23 })
+            using (game.NewSave())
+                game.Do(() =>
                 {
-                    singin = new SinginData();
-                    SetServerTime(Local(10, hour, 30));
-                    Assert.True(singin.IsEnableSingin());
+                    var singin = new SinginData();
+                    SetServerTime(0);
+                    Assert.False(singin.IsEnableSingin());
+
+                    // Claimed at any hour, the next claim opens at the next local midnight, not before.
+                    foreach (int hour in new[] { 0, 9, 16, 20, 23 })
+                    {
+                        singin = new SinginData();
+                        SetServerTime(Local(10, hour, 30));
+                        Assert.True(singin.IsEnableSingin());
+                        singin.DoSingin();
+                        Assert.Equal(1, singin.maxSinginDay);
+                        Assert.Equal(Local(11, 0, 0, 1), singin.nextSinginTime);
+                        Assert.False(singin.IsEnableSingin());
+                        SetServerTime(Local(10, 23, 59, 59));
+                        Assert.False(singin.IsEnableSingin());
+                    }
+
+                    // Next day: the streak goes on; six more days wrap the seventh claim back to 0.
+                    for (int day = 11; day <= 16; day++)
+                    {
+                        SetServerTime(Local(day, 8));
+                        singin.Check();
+                        Assert.True(singin.IsEnableSingin());
+                        singin.DoSingin();
+                        Assert.Equal((day - 9) % 7, singin.maxSinginDay);
+                    }
+                    Assert.Equal(0, singin.maxSinginDay);
+                    SetServerTime(Local(17, 8));
+                    singin.Check();
                     singin.DoSingin();
                     Assert.Equal(1, singin.maxSinginDay);
-                    Assert.Equal(Local(11, 0, 0, 1), singin.nextSinginTime);
-                    Assert.False(singin.IsEnableSingin());
-                    SetServerTime(Local(10, 23, 59, 59));
-                    Assert.False(singin.IsEnableSingin());
-                }
 
-                // Next day: the streak goes on; six more days wrap the seventh claim back to 0.
-                for (int day = 11; day <= 16; day++)
-                {
-                    SetServerTime(Local(day, 8));
+                    // A missed day breaks the streak.
+                    SetServerTime(Local(19, 8));
                     singin.Check();
+                    Assert.Equal(0, singin.maxSinginDay);
                     Assert.True(singin.IsEnableSingin());
-                    singin.DoSingin();
-                    Assert.Equal((day - 9) % 7, singin.maxSinginDay);
-                }
-                Assert.Equal(0, singin.maxSinginDay);
-                SetServerTime(Local(17, 8));
-                singin.Check();
-                singin.DoSingin();
-                Assert.Equal(1, singin.maxSinginDay);
-
-                // A missed day breaks the streak.
-                SetServerTime(Local(19, 8));
-                singin.Check();
-                Assert.Equal(0, singin.maxSinginDay);
-                Assert.True(singin.IsEnableSingin());
-            }
-            finally
-            {
-                TimeManager.m_curServerTimeStamp = stamp;
-                TimeManager.m_nLastSyncBootTime = boot;
-            }
+                });
         }
 
         class ProbeSoundManager : SoundManager
@@ -245,48 +228,50 @@ namespace Game.Tests
         [Fact]
         public void TheSoundAndMusicSwitchesAreKeptInPlayerPrefsAndHeard()
         {
-            GameDataMgr data = CSingleton<GameDataMgr>.Instance;
-            bool soundWas = data.isSoundEnabled, musicWas = data.isMusicEnabled;
-            var instance = typeof(SoundManager).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            object gameSound = instance.GetValue(null);
-            data.isSoundEnabled = true;
-            data.isMusicEnabled = true;
-            var go = new GameObject("probe", typeof(AudioSource));
-            var sound = go.AddComponent<ProbeSoundManager>();
-            bool? music = null;
-            Action<bool> onMusic = on => music = on;
-            EventManager.OnMusicStatusChanged += onMusic;
-            try
+            game.Do(() =>
             {
-                Assert.True(sound.On);
-                data.isSoundEnabled = false;
-                data.isMusicEnabled = false;
-                Assert.False(sound.On);
-                Assert.False(music);
-                Assert.Equal(0, PlayerPrefs.GetInt("SoundEnabled", 1));
-                Assert.Equal(0, PlayerPrefs.GetInt("MusicEnabled", 1));
-
+                GameDataMgr data = CSingleton<GameDataMgr>.Instance;
+                bool soundWas = data.isSoundEnabled, musicWas = data.isMusicEnabled;
+                var instance = typeof(SoundManager).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+                object gameSound = instance.GetValue(null);
                 data.isSoundEnabled = true;
                 data.isMusicEnabled = true;
-                Assert.True(sound.On);
-                Assert.True(music);
-                Assert.Equal(1, PlayerPrefs.GetInt("SoundEnabled", 0));
-                Assert.Equal(1, PlayerPrefs.GetInt("MusicEnabled", 0));
-            }
-            finally
-            {
-                EventManager.OnMusicStatusChanged -= onMusic;
-                UnityEngine.Object.DestroyImmediate(go);
-                instance.SetValue(null, gameSound);
-                data.isSoundEnabled = soundWas;
-                data.isMusicEnabled = musicWas;
-            }
+                var go = new GameObject("probe", typeof(AudioSource));
+                var sound = go.AddComponent<ProbeSoundManager>();
+                bool? music = null;
+                Action<bool> onMusic = on => music = on;
+                EventManager.OnMusicStatusChanged += onMusic;
+                try
+                {
+                    Assert.True(sound.On);
+                    data.isSoundEnabled = false;
+                    data.isMusicEnabled = false;
+                    Assert.False(sound.On);
+                    Assert.False(music);
+                    Assert.Equal(0, PlayerPrefs.GetInt("SoundEnabled", 1));
+                    Assert.Equal(0, PlayerPrefs.GetInt("MusicEnabled", 1));
+
+                    data.isSoundEnabled = true;
+                    data.isMusicEnabled = true;
+                    Assert.True(sound.On);
+                    Assert.True(music);
+                    Assert.Equal(1, PlayerPrefs.GetInt("SoundEnabled", 0));
+                    Assert.Equal(1, PlayerPrefs.GetInt("MusicEnabled", 0));
+                }
+                finally
+                {
+                    EventManager.OnMusicStatusChanged -= onMusic;
+                    UnityEngine.Object.DestroyImmediate(go);
+                    instance.SetValue(null, gameSound);
+                    data.isSoundEnabled = soundWas;
+                    data.isMusicEnabled = musicWas;
+                }
+            });
         }
 
         [Fact]
         public void ChoosingChineseRelabelsTheOpenScreens()
         {
-            var game = InProcessGame.Get();
             try
             {
                 game.Run("click @BtnSettings");

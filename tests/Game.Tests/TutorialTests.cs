@@ -97,17 +97,15 @@ namespace Game.Tests
     }
 
     // The rules under the lessons, on the game's own classes in this process.
-    [Collection("Engine")]
     public class TutorialRuleTests : IDisposable
     {
+        readonly InProcessGame game = InProcessGame.Map();
         readonly List<GameObject> m_Made = new List<GameObject>();
-
-        public TutorialRuleTests() { TestEngine.Init(); }
 
         public void Dispose()
         {
-            foreach (var go in m_Made) UnityEngine.Object.Destroy(go);
-            EngineHost.RunFrame();
+            game.Do(() => { foreach (var go in m_Made) UnityEngine.Object.Destroy(go); });
+            game.Frames(1);
         }
 
         // Where a swipe from (x1,y1) to (x2,y2) crosses the edges of level 1's 3 x 8 board (clockwise, as the levels are written).
@@ -118,12 +116,15 @@ namespace Game.Tests
                 new ShapePoint(-1.5f, -4f, ShapePointType.Normal, 0), new ShapePoint(-1.5f, 4f, ShapePointType.Normal, 1),
                 new ShapePoint(1.5f, 4f, ShapePointType.Normal, 2), new ShapePoint(1.5f, -4f, ShapePointType.Normal, 3),
             };
-            var go = new GameObject("Shape");
-            m_Made.Add(go);
-            var shape = go.AddComponent<DynamicShape>();
-            shape.Init(points, new Material[3], new MeshCreatorSettings(0.01f, 0.99f));
             var hits = new List<IntersectionPoint>();
-            shape.GetSegmentIntersectionPoints(new Vector2(x1, y1), new Vector2(x2, y2), ref hits);
+            game.Do(() =>
+            {
+                var go = new GameObject("Shape");
+                m_Made.Add(go);
+                var shape = go.AddComponent<DynamicShape>();
+                shape.Init(points, new Material[3], new MeshCreatorSettings(0.01f, 0.99f));
+                shape.GetSegmentIntersectionPoints(new Vector2(x1, y1), new Vector2(x2, y2), ref hits);
+            });
             Assert.Equal(2, hits.Count);
             return hits;
         }
@@ -157,61 +158,64 @@ namespace Game.Tests
             lesson.curAction = guide;
             Assert.False(lesson.IsCorrectSlice(middle[0], middle[1]));
             Assert.True(lesson.IsCorrectSlice(along[0], along[1]));
-            Assert.True(CSingleton<TutorialMgr>.Instance.IsCorrectSlice(middle[0], middle[1]));
+            Assert.True(game.Do(() => CSingleton<TutorialMgr>.Instance.IsCorrectSlice(middle[0], middle[1])));
         }
 
         [Fact]
         public void ALessonIsShownOnceAndComesBackOnlyIfLeftUnfinished()
         {
-            var activeField = typeof(GameController).GetField("_active", BindingFlags.NonPublic | BindingFlags.Static);
-            var was = activeField.GetValue(null);
-            var go = new GameObject("GameController");
-            go.SetActive(false);
-            m_Made.Add(go);
-            var gc = go.AddComponent<GameController>();
-            gc.levelData = new CLevelItem { levelID = 1 };
-            activeField.SetValue(null, gc);
-
-            var mgr = CSingleton<TutorialMgr>.Instance;
-            var queue = (Queue<TutorialData>)typeof(TutorialMgr).GetField("tutorials", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mgr);
-            var gameReady = typeof(TutorialMgr).GetMethod("OnGameReady", BindingFlags.NonPublic | BindingFlags.Instance);
-            int before = queue.Count;
-            try
+            game.Do(() =>
             {
-                // Level 1 is ready: its lesson is queued.
-                gameReady.Invoke(mgr, null);
-                Assert.Equal(before + 1, queue.Count);
-                var lesson = Last(queue);
+                var activeField = typeof(GameController).GetField("_active", BindingFlags.NonPublic | BindingFlags.Static);
+                var was = activeField.GetValue(null);
+                var go = new GameObject("GameController");
+                go.SetActive(false);
+                m_Made.Add(go);
+                var gc = go.AddComponent<GameController>();
+                gc.levelData = new CLevelItem { levelID = 1 };
+                activeField.SetValue(null, gc);
 
-                // Left midway (the game exits): the key stays unset, so the next start of level 1 offers it again.
-                lesson.Abort();
-                Assert.False(PlayerPrefs.HasKey("Tutorial_Slash"));
-                gameReady.Invoke(mgr, null);
-                Assert.Equal(before + 2, queue.Count);
-                lesson = Last(queue);
+                var mgr = CSingleton<TutorialMgr>.Instance;
+                var queue = (Queue<TutorialData>)typeof(TutorialMgr).GetField("tutorials", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mgr);
+                var gameReady = typeof(TutorialMgr).GetMethod("OnGameReady", BindingFlags.NonPublic | BindingFlags.Instance);
+                int before = queue.Count;
+                try
+                {
+                    // Level 1 is ready: its lesson is queued.
+                    gameReady.Invoke(mgr, null);
+                    Assert.Equal(before + 1, queue.Count);
+                    var lesson = Last(queue);
 
-                // Finished (no step left): the key is set, and level 1 queues no lesson any more.
-                lesson.actions.Clear();
-                Assert.False(lesson.OnUpdate());
-                lesson.OnExit();
-                Assert.Equal(1, PlayerPrefs.GetInt("Tutorial_Slash"));
-                gameReady.Invoke(mgr, null);
-                Assert.Equal(before + 2, queue.Count);
+                    // Left midway (the game exits): the key stays unset, so the next start of level 1 offers it again.
+                    lesson.Abort();
+                    Assert.False(PlayerPrefs.HasKey("Tutorial_Slash"));
+                    gameReady.Invoke(mgr, null);
+                    Assert.Equal(before + 2, queue.Count);
+                    lesson = Last(queue);
 
-                // Another level queues nothing.
-                gc.levelData = new CLevelItem { levelID = 2 };
-                PlayerPrefs.DeleteKey("Tutorial_Slash");
-                gameReady.Invoke(mgr, null);
-                Assert.Equal(before + 2, queue.Count);
-            }
-            finally
-            {
-                // Put the manager back as it was.
-                var kept = new List<TutorialData>(queue);
-                queue.Clear();
-                for (int i = 0; i < before; i++) queue.Enqueue(kept[i]);
-                activeField.SetValue(null, was);
-            }
+                    // Finished (no step left): the key is set, and level 1 queues no lesson any more.
+                    lesson.actions.Clear();
+                    Assert.False(lesson.OnUpdate());
+                    lesson.OnExit();
+                    Assert.Equal(1, PlayerPrefs.GetInt("Tutorial_Slash"));
+                    gameReady.Invoke(mgr, null);
+                    Assert.Equal(before + 2, queue.Count);
+
+                    // Another level queues nothing.
+                    gc.levelData = new CLevelItem { levelID = 2 };
+                    PlayerPrefs.DeleteKey("Tutorial_Slash");
+                    gameReady.Invoke(mgr, null);
+                    Assert.Equal(before + 2, queue.Count);
+                }
+                finally
+                {
+                    // Put the manager back as it was.
+                    var kept = new List<TutorialData>(queue);
+                    queue.Clear();
+                    for (int i = 0; i < before; i++) queue.Enqueue(kept[i]);
+                    activeField.SetValue(null, was);
+                }
+            });
         }
 
         static TutorialData Last(Queue<TutorialData> queue)
