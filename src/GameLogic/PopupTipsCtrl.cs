@@ -100,6 +100,7 @@ namespace GameLogic
                 .Play();
 
                 CSingleton<EscKeyHandlerMgr>.Instance.UnRegisterBackupKey(enumEscKeyHandlerSort.enumEscKeyHandlerSort_Tips);
+                base.Close(null);
             }
 
             /// <summary>
@@ -167,6 +168,7 @@ namespace GameLogic
                            callback();
                    })
                     .Play();
+                base.Show(null);
             }
 
             private void OnCloseClick()

@@ -1,4 +1,4 @@
-// Stand-in for the Java class com.game.google.GoogleSdk (the game's Google Play billing plug-in, behind AndroidJavaClass): prices are $0.99, every purchase comes back unpaid unless a test called PayNextPurchase; answers reach the GameObject "_GoogleSdk" in the next frame, as UnitySendMessage would; InitPay is written to the console.
+// Stand-in for the Java class com.game.google.GoogleSdk (the game's Google Play billing plug-in, behind AndroidJavaClass): prices are $0.99, every purchase comes back unpaid unless a test called PayNextPurchase; answers reach the GameObject "_GoogleSdk" in the next frame, as UnitySendMessage would; InitPay is written to the console; OnExitRequest ends the app with Application.Quit(), as the plug-in does on the device.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,7 +21,7 @@ namespace GooglePlayBilling
 #pragma warning restore CA2255
         internal static void Register() { AndroidJavaObject.Register("com.game.google.GoogleSdk", Call); }
 
-        // InitPaySKU finds no pending purchase, so nothing is consumed; OnExitRequest does nothing.
+        // InitPaySKU finds no pending purchase, so nothing is consumed.
         static object Call(string method, object[] args)
         {
             switch (method)
@@ -29,6 +29,7 @@ namespace GooglePlayBilling
                 case "InitPay": Console.WriteLine("[GooglePlayBilling] InitPay"); Send("OnInitSuc", ""); break;
                 case "QueryItem": Query((string)args[0], (AndroidJavaProxy)args[1]); break;
                 case "BuyItem": Buy((string)args[0]); break;
+                case "OnExitRequest": Application.Quit(); break;
             }
             return null;
         }

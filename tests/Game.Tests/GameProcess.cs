@@ -85,6 +85,14 @@ namespace Game.Tests
 
         public string Screen() { return Run("screen"); }
 
+        // Sends a command after which the host should end by itself; true when it ended within the time.
+        public bool EndsAfter(string command, int timeoutSeconds = 30)
+        {
+            m_Host.StandardInput.WriteLine(command);
+            m_Host.StandardInput.Flush();
+            return m_Host.WaitForExit(timeoutSeconds * 1000);
+        }
+
         public void Dispose()
         {
             try

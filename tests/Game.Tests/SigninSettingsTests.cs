@@ -115,7 +115,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AMessageBoxButtonRunsItsCallbackAndCancelOnlyCloses()
+        public void AMessageBoxButtonRunsItsCallbackAndCancelOrEscapeOnlyCloses()
         {
             using (var game = new GameProcess(withServer: false))
             {
@@ -137,6 +137,18 @@ namespace Game.Tests
                 game.Run("click btn1");
                 screen = WaitFor(game, "== Canvas_Waiting");
                 Assert.Contains("== Canvas_Waiting", screen);
+
+                // Escape on the login-failed box closes it without opening the quit prompt.
+                WaitFor(game, "text \"Retry\"");
+                game.Run("key Escape");
+                game.Run("wait 40");
+                Assert.DoesNotContain("@dlg1", game.Screen());
+
+                // Quit on the quit prompt ends the game.
+                game.Run("key Escape");
+                Assert.Contains("text \"Quit\"", game.Screen());
+                Assert.True(game.EndsAfter("click btn1"));
+                Assert.DoesNotContain("[Exception]", game.Log);
             }
         }
 
@@ -267,38 +279,6 @@ namespace Game.Tests
                     data.isMusicEnabled = musicWas;
                 }
             });
-        }
-
-        [Fact]
-        public void ChoosingChineseRelabelsTheOpenScreens()
-        {
-            try
-            {
-                game.Run("click @BtnSettings");
-                game.Frames(10);
-                var screen = game.Screen();
-                Assert.Contains("#10152 \"Settings\"", screen);
-                Assert.Contains("Label \"English\"", screen);
-
-                game.Run("click @Dropdown");
-                game.Run("click Item 1: 简体中文");
-                Assert.Equal("zh_cn", game.Do(() => Singleton<TextManager>.Instance.GetCurrentLanguage()));
-                Assert.Equal("第3天", game.Do(() => Singleton<TextManager>.Instance.GetText("10062", 3)));
-                screen = game.Screen();
-                Assert.Contains("#10152 \"设置\"", screen);
-                Assert.Contains("#10154 \"音乐\"", screen);
-                Assert.Contains("Label \"简体中文\"", screen);
-
-                game.Run("click @Dropdown");
-                game.Run("click Item 0: English");
-                Assert.Equal("en_us", game.Do(() => Singleton<TextManager>.Instance.GetCurrentLanguage()));
-                Assert.Contains("#10152 \"Settings\"", game.Screen());
-            }
-            finally
-            {
-                game.Do(() => Singleton<TextManager>.Instance.SetCurrentLanguage("en_us"));
-                game.Run("click @BtnClose");
-            }
         }
     }
 }

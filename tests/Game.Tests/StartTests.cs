@@ -23,7 +23,8 @@ namespace Game.Tests
                 Assert.Contains("message \"Do you want to quit the game?\"", screen);
                 Assert.Contains("text \"Quit\"", screen);
                 Assert.Contains("text \"Cancel\"", screen);
-                game.Run("click btn2");
+                // Escape on the open box closes it; the quit prompt does not come back.
+                game.Run("key Escape");
                 game.Run("wait 60");
                 Assert.DoesNotContain("@dlg1", game.Screen());
 
