@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using GameCore;
 using GameLogic;
@@ -17,51 +15,13 @@ namespace Game.Tests
     // opens the buy popup, which spends diamonds (item 1002) or sends the player to the shop.
     public class BoosterTests
     {
-        // World (x, y) in a level is pixel (360 + 128x, 640 + 128y).
-        static string Swipe(float x1, float y1, float x2, float y2)
-        {
-            return string.Format(CultureInfo.InvariantCulture, "swipe {0} {1} {2} {3}", 360 + 128 * x1, 640 + 128 * y1, 360 + 128 * x2, 640 + 128 * y2);
-        }
-
         // A saved player (as the game writes it to PlayerPrefs) with levels 1..maxPass passed, the given diamonds and one of
         // each booster unless told otherwise; the lessons are done, so levels are played by free cuts.
         static GameProcess NewGame(int maxPass, int diamonds, params int[] itemAndCount)
         {
             var items = new Dictionary<int, int> { { 1001, 5 }, { 1002, diamonds }, { 1003, 100 }, { 2001, 1 }, { 2002, 1 }, { 2003, 1 }, { 2004, 1 } };
             for (int i = 0; i < itemAndCount.Length; i += 2) items[itemAndCount[i]] = itemAndCount[i + 1];
-            var json = new StringBuilder("{\"itemMap\":{");
-            json.Append(string.Join(",", items.Select(p => string.Format("\"{0}\":{{\"id\":{0},\"lastProductTime\":0,\"num\":{1}}}", p.Key, p.Value))));
-            json.Append("},\"lvMap\":{");
-            json.Append(string.Join(",", Enumerable.Range(1, 30).Select(lv => string.Format("\"{0}\":{{\"isPass\":{1},\"maxStar\":{2}}}", lv, lv <= maxPass ? "true" : "false", lv <= maxPass ? 3 : 0))));
-            json.Append("}}");
-            var save = Convert.ToBase64String(Encoding.UTF8.GetBytes(json.ToString()));
-            var data = Path.Combine(Path.GetTempPath(), "slice-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"),
-                "{ \"Tutorial_Slash\": 1, \"Tutorial_Slash_SliceStar\": 1, \"Tutorial_Slash_SliceStar2\": 1, \"Tutorial_Bonus\": 1, \"PlayerData\": \"" + save + "\" }");
-            return new GameProcess(dataDir: data);
-        }
-
-        // Main -> play -> map -> chapter 1 -> level 1, then on by the pause popup's skip (free for a passed level).
-        static void OpenLevel(GameProcess game, int level)
-        {
-            game.Run("wait 120");
-            game.Run("click @BtnPlay");
-            game.Run("wait 120");
-            if (game.Screen().Contains("Canvas_Singin")) game.Run("click btnClose");
-            game.Run("wait 30");
-            game.Run("click @Item_chapter_tpl(Clone)");
-            game.Run("wait 30");
-            game.Run("click @Item_level_tpl(Clone)");
-            game.Run("wait 150");
-            for (int lv = 1; lv < level; lv++)
-            {
-                game.Run("click @BtnPause");
-                game.Run("wait 40");
-                game.Run("click BtnSkip");
-                game.Run("wait 150");
-            }
-            Assert.Contains("== canvas_game", game.Screen());
+            return GameProcess.Player(maxPass, items.SelectMany(p => new[] { p.Key, p.Value }).ToArray());
         }
 
         // The count shown on a booster button ("Item_0N/Num/Text").
@@ -77,14 +37,14 @@ namespace Game.Tests
         {
             using (var game = NewGame(0, 50))
             {
-                OpenLevel(game, 1);
+                game.OpenLevel(1);
 
                 // Shield: its counter shows on the HUD and takes the star's hit instead of a sword.
                 game.Run("click Item_04");
                 var screen = game.Screen();
                 Assert.Equal(0, Count(screen, 4));
                 Assert.Contains("ShieldCounter", screen);
-                game.Run(Swipe(-2.8f, 0f, 2.8f, 0f));
+                game.Run(GameProcess.Swipe(-2.8f, 0f, 2.8f, 0f));
                 game.Run("wait 300");
                 screen = game.Screen();
                 Assert.Contains("@Hear_Num \"3\"", screen);
@@ -120,7 +80,7 @@ namespace Game.Tests
             using (var game = NewGame(2, 50, 2002, 2))
             {
                 // Level 3 has two stars: the first bomb takes one, the second finds only one left and spends nothing.
-                OpenLevel(game, 3);
+                game.OpenLevel(3);
                 game.Run("click Item_02");
                 game.Run("wait 30");
                 var screen = game.Screen();
@@ -141,7 +101,7 @@ namespace Game.Tests
         {
             using (var game = NewGame(0, 20, 2004, 0))
             {
-                OpenLevel(game, 1);
+                game.OpenLevel(1);
 
                 // 20 diamonds buy one shield (game setting 110: item 2004, 1, 20 diamonds).
                 game.Run("click Item_04");

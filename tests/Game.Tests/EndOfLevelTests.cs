@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using GameCore;
@@ -18,27 +17,13 @@ namespace Game.Tests
         const string CutTop = "swipe 40 1024 680 1024", CutUpper = "swipe 40 768 680 768", CutLower = "swipe 40 486 680 486";
         const string HitStar = "swipe 40 640 680 640";
 
-        // A player who has done level 1's lesson, so the level is played by free cuts.
-        static GameProcess NewGame()
+        // A player who has done level 1's lesson, so the level is played by free cuts; on level 1 with three swords.
+        static GameProcess OnLevelOne()
         {
-            var data = Path.Combine(Path.GetTempPath(), "slice-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{ \"Tutorial_Slash\": 1 }");
-            return new GameProcess(dataDir: data);
-        }
-
-        static void OpenLevelOne(GameProcess game)
-        {
-            game.Run("wait 120");
-            game.Run("click @BtnPlay");
-            game.Run("wait 120");
-            if (game.Screen().Contains("Canvas_Singin")) game.Run("click btnClose");
-            game.Run("wait 30");
-            game.Run("click @Item_chapter_tpl(Clone)");
-            game.Run("wait 30");
-            game.Run("click @Item_level_tpl(Clone)");
-            game.Run("wait 150");
+            var game = GameProcess.WithPrefs("{ \"Tutorial_Slash\": 1 }");
+            game.OpenLevel();
             Assert.Contains("@Hear_Num \"3\"", game.Screen());
+            return game;
         }
 
         // The map's card of a level, from the screen's text.
@@ -50,9 +35,8 @@ namespace Game.Tests
         [Fact]
         public void WinningLevelOneShowsItsStarsAndCoinsAndNextPlaysLevelTwo()
         {
-            using (var game = NewGame())
+            using (var game = OnLevelOne())
             {
-                OpenLevelOne(game);
                 game.Run(CutTop);
                 game.Run(CutUpper);
                 Assert.Contains("[AppsFlyer] af_level_achieved {level: 1}", game.Run(CutLower) + game.Run("wait 240"));
@@ -99,9 +83,8 @@ namespace Game.Tests
         [Fact]
         public void AHitPastHalfTheTargetOffersSaveMeAndAVideoGoesOnWithTheLevel()
         {
-            using (var game = NewGame())
+            using (var game = OnLevelOne())
             {
-                OpenLevelOne(game);
                 // 9 of the 14.4 that level 1 asks for is cut: the bar is below half.
                 game.Run(CutTop);
                 game.Run(CutUpper);
@@ -128,9 +111,8 @@ namespace Game.Tests
         [Fact]
         public void WithNoSwordLeftTheFailPopupOpensAndRetryPlaysAgainWithOneEnergyFewer()
         {
-            using (var game = NewGame())
+            using (var game = OnLevelOne())
             {
-                OpenLevelOne(game);
                 game.Run(HitStar);
                 game.Run("wait 480");
                 game.Run(HitStar);

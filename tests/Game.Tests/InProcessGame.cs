@@ -88,10 +88,10 @@ namespace Game.Tests
             return Do(condition);
         }
 
-        // A swipe in 4 frames between world points of a level, which the camera shows at pixel (360 + 128x, 640 + 128y).
+        // A swipe in 4 frames between world points of a level.
         public void Swipe(float x1, float y1, float x2, float y2)
         {
-            Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "swipe {0} {1} {2} {3} 4", 360 + 128 * x1, 640 + 128 * y1, 360 + 128 * x2, 640 + 128 * y2));
+            Run(GameProcess.Swipe(x1, y1, x2, y2) + " 4");
         }
 
         // Clicks the active node of that name (or the node at path under it) as a finger would, as the host's click does.

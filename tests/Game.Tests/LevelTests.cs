@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using GameLogic;
 using miraTo;
@@ -12,45 +11,16 @@ namespace Game.Tests
     // Playing a level from the game's start: main -> map -> level 1, then swipes that cut the board or hit its star.
     public class LevelTests
     {
-        // Level 1's board is 3 x 8 world units around the screen's centre; the camera shows 128 px a unit, so world (x, y)
-        // is pixel (360 + 128x, 640 + 128y). Its star runs along y = 0.
-        static string Swipe(float x1, float y1, float x2, float y2)
-        {
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "swipe {0} {1} {2} {3}",
-                360 + 128 * x1, 640 + 128 * y1, 360 + 128 * x2, 640 + 128 * y2);
-        }
-
-        // A player who has done level 1's lesson (its PlayerPrefs key is set), so the level is played by free cuts.
-        static GameProcess NewGame()
-        {
-            var data = Path.Combine(Path.GetTempPath(), "slice-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{ \"Tutorial_Slash\": 1 }");
-            return new GameProcess(dataDir: data);
-        }
-
-        // Main -> play -> map -> chapter 1 -> level 1; returns the screen while the level loads.
-        static string OpenLevelOne(GameProcess game)
-        {
-            game.Run("wait 120");
-            game.Run("click @BtnPlay");
-            game.Run("wait 120");
-            if (game.Screen().Contains("Canvas_Singin")) game.Run("click btnClose");
-            game.Run("wait 30");
-            game.Run("click @Item_chapter_tpl(Clone)");
-            game.Run("wait 30");
-            game.Run("click @Item_level_tpl(Clone)");
-            var loading = game.Screen();
-            game.Run("wait 150");
-            return loading;
-        }
+        // Level 1's board is 3 x 8 world units around the screen's centre. Its star runs along y = 0. A player who has done
+        // its lesson (its PlayerPrefs key is set) plays it by free cuts.
+        static GameProcess NewGame() { return GameProcess.WithPrefs("{ \"Tutorial_Slash\": 1 }"); }
 
         [Fact]
         public void CutsFromTheStartWinLevelOne()
         {
             using (var game = NewGame())
             {
-                var loading = OpenLevelOne(game);
+                var loading = game.OpenLevel();
                 Assert.Contains("== Canvas_Loading", loading);
                 Assert.Contains("@tipsMsg \"", loading);
                 var hud = game.Screen();
@@ -59,13 +29,13 @@ namespace Game.Tests
                 Assert.Contains("@Hear_Num \"3\"", hud);
 
                 // Each cut misses the star; the bar loses a piece at once.
-                game.Run(Swipe(-2.5f, 3f, 2.5f, 3f));
+                game.Run(GameProcess.Swipe(-2.5f, 3f, 2.5f, 3f));
                 Assert.Contains("RemovedSliceBar_0", game.Screen());
-                game.Run(Swipe(-2.5f, 1f, 2.5f, 1f));
+                game.Run(GameProcess.Swipe(-2.5f, 1f, 2.5f, 1f));
                 Assert.DoesNotContain("@Popup_Win", game.Screen());
 
                 // 9 + 8.4 of 24 is gone: more than the 60% level 1 asks for.
-                game.Run(Swipe(-2.5f, -1.2f, 2.5f, -1.2f));
+                game.Run(GameProcess.Swipe(-2.5f, -1.2f, 2.5f, -1.2f));
                 game.Run("wait 240");
                 var won = game.Screen();
                 Assert.Contains("@Popup_Win", won);
@@ -79,8 +49,8 @@ namespace Game.Tests
         {
             using (var game = NewGame())
             {
-                OpenLevelOne(game);
-                game.Run(Swipe(-2.5f, 0f, 2.5f, 0f));
+                game.OpenLevel();
+                game.Run(GameProcess.Swipe(-2.5f, 0f, 2.5f, 0f));
                 game.Run("wait 300");
                 var hurt = game.Screen();
                 Assert.Contains("@Hear_Num \"2\"", hurt);
@@ -88,9 +58,9 @@ namespace Game.Tests
 
                 // The stage comes back after its refresh; two more hits break the other swords.
                 game.Run("wait 180");
-                game.Run(Swipe(-2.5f, 0f, 2.5f, 0f));
+                game.Run(GameProcess.Swipe(-2.5f, 0f, 2.5f, 0f));
                 game.Run("wait 480");
-                game.Run(Swipe(-2.5f, 0f, 2.5f, 0f));
+                game.Run(GameProcess.Swipe(-2.5f, 0f, 2.5f, 0f));
                 game.Run("wait 300");
                 var failed = game.Screen();
                 Assert.Contains("@Hear_Num \"0\"", failed);

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text;
 using GameLogic;
 using miraTo;
 using UnityEngine;
@@ -20,30 +18,9 @@ namespace Game.Tests
         {
             // A player past levels 1-8 (and their lessons) skips from level 1 to level 9, whose laser at (0, -3) burns
             // upwards for the first 3 s; a swipe at y = -1 crosses the flame.
-            string save = Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"itemMap\":{\"1001\":{\"id\":1001,\"lastProductTime\":0,\"num\":5}},\"lvMap\":{" +
-                string.Join(",", Enumerable.Range(1, 8).Select(lv => "\"" + lv + "\":{\"isPass\":true,\"maxStar\":3}")) + "}}"));
-            string data = Path.Combine(Path.GetTempPath(), "slice-objects-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{ \"Tutorial_Slash\": 1, \"Tutorial_Slash_SliceStar\": 1, " +
-                "\"Tutorial_Slash_SliceStar2\": 1, \"Tutorial_Bonus\": 1, \"PlayerData\": \"" + save + "\" }");
-            using (var game = new GameProcess(dataDir: data))
+            using (var game = GameProcess.Player(8, 1001, 5))
             {
-                game.Run("wait 120");
-                game.Run("click @BtnPlay");
-                game.Run("wait 180");
-                if (game.Screen().Contains("Canvas_Singin")) game.Run("click btnClose");
-                game.Run("wait 30");
-                game.Run("click @Item_chapter_tpl(Clone)");
-                game.Run("wait 30");
-                game.Run("click @Item_level_tpl(Clone)");
-                game.Run("wait 150");
-                for (int level = 1; level < 9; level++)
-                {
-                    game.Run("click @BtnPause");
-                    game.Run("wait 20");
-                    game.Run("click BtnSkip");
-                    game.Run("wait 100");
-                }
+                game.OpenLevel(9);
                 Assert.Contains("@Hear_Num \"3\"", game.Screen());
                 game.Run("swipe 1.6 512 718.4 512 4");
                 game.Run("wait 300");

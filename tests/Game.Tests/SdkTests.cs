@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -41,14 +39,7 @@ namespace Game.Tests
         // A player past levels 1..maxPassed (and the lessons) with 5 energy and, when noAds, the no-ads item 3001.
         static GameProcess Player(int maxPassed, bool noAds)
         {
-            string items = "\"1001\":{\"id\":1001,\"lastProductTime\":0,\"num\":5}" + (noAds ? ",\"3001\":{\"id\":3001,\"lastProductTime\":0,\"num\":1}" : "");
-            string save = Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"itemMap\":{" + items + "},\"lvMap\":{" +
-                string.Join(",", Enumerable.Range(1, maxPassed).Select(lv => "\"" + lv + "\":{\"isPass\":true,\"maxStar\":3}")) + "}}"));
-            string data = Path.Combine(Path.GetTempPath(), "slice-sdk-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{ \"Tutorial_Slash\": 1, \"Tutorial_Slash_SliceStar\": 1, " +
-                "\"Tutorial_Slash_SliceStar2\": 1, \"Tutorial_Bonus\": 1, \"PlayerData\": \"" + save + "\" }");
-            return new GameProcess(dataDir: data);
+            return noAds ? GameProcess.Player(maxPassed, 1001, 5, 3001, 1) : GameProcess.Player(maxPassed, 1001, 5);
         }
 
         // Level 1 (banner), left within the first minute (interstitial held back); after a minute the map's gift by

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Reflection;
 using GameCore;
 using GameLogic;
@@ -14,27 +13,6 @@ namespace Game.Tests
     // cut counts, then the pointer at the slice bar; once done it does not come back.
     public class TutorialTests
     {
-        // World (x, y) on a level is pixel (360 + 128x, 640 + 128y).
-        static string Swipe(float x1, float y1, float x2, float y2)
-        {
-            return string.Format(CultureInfo.InvariantCulture, "swipe {0} {1} {2} {3}", 360 + 128 * x1, 640 + 128 * y1, 360 + 128 * x2, 640 + 128 * y2);
-        }
-
-        // Main -> play -> map -> chapter 1 -> level 1; returns the screen once the level has started.
-        static string OpenLevelOne(GameProcess game)
-        {
-            game.Run("wait 120");
-            game.Run("click @BtnPlay");
-            game.Run("wait 120");
-            if (game.Screen().Contains("Canvas_Singin")) game.Run("click btnClose");
-            game.Run("wait 30");
-            game.Run("click @Item_chapter_tpl(Clone)");
-            game.Run("wait 30");
-            game.Run("click @Item_level_tpl(Clone)");
-            game.Run("wait 150");
-            return game.Screen();
-        }
-
         [Fact]
         public void LevelOneTeachesTheGuidedCutOnceForANewPlayer()
         {
@@ -42,7 +20,8 @@ namespace Game.Tests
             using (var game = new GameProcess())
             {
                 data = game.DataDir;
-                var dialog = OpenLevelOne(game);
+                game.OpenLevel();
+                var dialog = game.Screen();
                 Assert.Contains("== Canvas_Tutorial", dialog);
                 Assert.Contains("@FadeMask (click)", dialog);
                 Assert.Contains("@txtDialogMsgUp \"Swipe across the wood to cut a piece off. Follow the hand!\"", dialog);
@@ -60,16 +39,16 @@ namespace Game.Tests
                 Assert.DoesNotContain("@Dialog", guided);
 
                 // A cut off the guide is refused; the guided one (-1.5,-3)-(1.5,-2.25), swiped past the edges, is taken.
-                game.Run(Swipe(-2.5f, -1f, 2.5f, -1f));
+                game.Run(GameProcess.Swipe(-2.5f, -1f, 2.5f, -1f));
                 var refused = game.Screen();
                 Assert.DoesNotContain("RemovedSliceBar", refused);
                 Assert.Contains("Tutorial_Hand_Big(Clone)", refused);
-                game.Run(Swipe(-2.5f, -3.25f, 2.5f, -2f));
+                game.Run(GameProcess.Swipe(-2.5f, -3.25f, 2.5f, -2f));
                 Assert.Contains("RemovedSliceBar_0", game.Screen());
 
                 // The second guided cut (-1.5,2.25)-(1.5,3), then the wait, then the pointer at the slice bar.
                 game.Run("wait 60");
-                game.Run(Swipe(-2.5f, 2f, 2.5f, 3.25f));
+                game.Run(GameProcess.Swipe(-2.5f, 2f, 2.5f, 3.25f));
                 game.Run("wait 120");
                 var pointer = game.Screen();
                 Assert.Contains("@txtDialogMsgUp \"This bar shows how much wood is left. Cut it down to win!\"", pointer);
@@ -89,7 +68,8 @@ namespace Game.Tests
             // After a restart the lesson is not offered again.
             using (var again = new GameProcess(dataDir: data))
             {
-                var level = OpenLevelOne(again);
+                again.OpenLevel();
+                var level = again.Screen();
                 Assert.Contains("== canvas_game", level);
                 Assert.DoesNotContain("== Canvas_Tutorial", level);
             }
