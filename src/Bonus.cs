@@ -108,6 +108,8 @@ public class Bonus : MonoBehaviour
     {
         float deltaTime = Time.deltaTime;
 
+        model.Rotate(rotationSpeed * deltaTime, Space.Self);
+
         // Miss checks are skipped while the item is selected or the tap tutorial holds it on
         // screen.
         if (!isSelected && !isBonusTouchTutorialEnabled)
