@@ -166,6 +166,11 @@ public class BossAnimator : MonoBehaviour
     {
         yield return new WaitForSeconds(0.3f);
 
+        if (baseAnimType == BaseAnimationType.Dead)
+        {
+            yield break;
+        }
+
         if (idleAnimType == IdleAnimationType.EyesClose)
         {
             if (UnityEngine.Random.Range(0, 2) == 1)
@@ -232,7 +237,7 @@ public class BossAnimator : MonoBehaviour
         if (isAttackMode)
         {
             isAttackMode = false;
-            headRenderer.sprite = heads[0];
+            headRenderer.sprite = heads[state];
 
             if (baseAnimType != BaseAnimationType.Dead)
             {
@@ -244,7 +249,7 @@ public class BossAnimator : MonoBehaviour
                 {
                     int lastElemIndex = (hitList.Count - 1);
                     Hit(hitList[lastElemIndex]);
-                    hitList.RemoveAt(lastElemIndex);
+                    hitList.Clear();
                 }
             }
         }
