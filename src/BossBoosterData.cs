@@ -51,9 +51,9 @@ public class BossBoosterData
                     int.Parse(node.InnerText);
                     break;
                 case "power":
-                    // float.Parse uses the current culture, so a decimal point may fail to parse
-                    // on devices whose locale uses a comma.
-                    _power = float.Parse(node.InnerText);
+                    // Parsed with the invariant culture, so a decimal point reads the same
+                    // on every device locale.
+                    _power = float.Parse(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                     break;
             }
         }

@@ -40,10 +40,10 @@ public class LevelBorderData
                     id = int.Parse(node.InnerText);
                     break;
                 case "a":
-                    alpha = float.Parse(node.InnerText);
+                    alpha = float.Parse(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "s":
-                    size = float.Parse(node.InnerText);
+                    size = float.Parse(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                     break;
             }
         }

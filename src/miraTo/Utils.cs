@@ -133,12 +133,12 @@ namespace miraTo
 
 			string[] comp = color.Split(new char[] { ',' });
 
-			// float.Parse uses the current culture, so the decimal separator depends on the device
+			// Parsed with the invariant culture, so a decimal point reads the same on every device
 			// locale.
-			float r = float.Parse(comp[0]);
-			float g = float.Parse(comp[1]);
-			float b = float.Parse(comp[2]);
-			float a = float.Parse(comp[3]);
+			float r = float.Parse(comp[0], System.Globalization.CultureInfo.InvariantCulture);
+			float g = float.Parse(comp[1], System.Globalization.CultureInfo.InvariantCulture);
+			float b = float.Parse(comp[2], System.Globalization.CultureInfo.InvariantCulture);
+			float a = float.Parse(comp[3], System.Globalization.CultureInfo.InvariantCulture);
 
 			if (max255)
 			{
@@ -177,8 +177,8 @@ namespace miraTo
 
 			string[] comp = vector2.Split(new char[] { ',' });
 
-			float x = float.Parse(comp[0]);
-			float y = float.Parse(comp[1]);
+			float x = float.Parse(comp[0], System.Globalization.CultureInfo.InvariantCulture);
+			float y = float.Parse(comp[1], System.Globalization.CultureInfo.InvariantCulture);
 
 			return new Vector2(x, y);
 		}
