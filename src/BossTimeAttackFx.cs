@@ -36,6 +36,7 @@ public class BossTimeAttackFx : MonoBehaviour
         // The overlay starts transparent and fades to 0.6. Unlike the iron effect, it stays up
         // until Stop or Reset is called.
         bgColor.a = 0f;
+        HOTween.Kill(bg);
         bg.color = bgColor;
         bgColor.a = 0.6f;
 
