@@ -496,7 +496,7 @@ public class BoundaryShape : DynamicShape {
 		Vector3 shapePosition = position;
 		
 		// Ends past the left edge so the whole board is off screen.
-		shapePosition.x = -(bounds.size.x * 0.5f) - (screen.x * 0.5f - 1);
+		shapePosition.x = -(bounds.size.x * 0.5f) - (screen.x * 0.5f + 1);
 		
 		TweenParms tween = new TweenParms ();
 		tween.Prop ("position", shapePosition);
