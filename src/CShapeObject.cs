@@ -144,6 +144,7 @@ public class CShapeObject
         this.bornPosition = cfg.bornPosition;
         this.moveAngleType = cfg.moveAngleType;
         this.bornAngle = cfg.bornAngle;
+        this.moveAngle = cfg.moveAngle;
         this.rangleAngle = cfg.rangleAngle;
         this.rotateType = cfg.rotateType;
         this.rotateSpeed = cfg.rotateSpeed;
