@@ -156,9 +156,10 @@ public class DeathRingController : IController
             Vector3 collidePoint;
             if (dr.IsCollideWithSegment(point1, point2, out collidePoint))
             {
-                // Stops at the first ring hit even when handling returns false, so later rings are
-                // not checked.
-                return HandleDeathRingCollide(dr, point1, point2, collidePoint);
+                // Stops at the first ring whose handling returns true; when handling returns false,
+                // later rings are still checked.
+                if (HandleDeathRingCollide(dr, point1, point2, collidePoint))
+                    return true;
             }
         }
         return false;

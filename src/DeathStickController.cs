@@ -121,9 +121,10 @@ public class DeathStickController : IController
             Vector3 collidePoint;
             if (dr.IsCollideWithSegment(point1, point2, out collidePoint))
             {
-                // Stops at the first stick hit even when handling returns false, so later sticks
-                // are not checked.
-                return HandleDeathStickCollide(dr, point1, point2, collidePoint);
+                // Stops at the first stick whose handling returns true; when handling returns false,
+                // later sticks are still checked.
+                if (HandleDeathStickCollide(dr, point1, point2, collidePoint))
+                    return true;
             }
         }
         return false;
