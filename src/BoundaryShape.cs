@@ -725,7 +725,7 @@ public class BoundaryShape : DynamicShape {
 	}
 
 	void RemoveDecorative(DecorativeObject decorative) {
-		if (decorative.gameObject) {
+		if (decorative != null && decorative.gameObject) {
 			Destroy(decorative.gameObject);
 		}
 		_decoratives.Remove(decorative);
@@ -769,7 +769,7 @@ public class BoundaryShape : DynamicShape {
 	}
 
 	void RemoveDecal(Decal decal) {
-		if (decal.gameObject) {
+		if (decal != null && decal.gameObject) {
 			Destroy(decal.gameObject);
 		}
 		_decals.Remove(decal);

@@ -109,7 +109,7 @@ public class DeathRingController : IController
     {
         // Uses Unity's null check so a ring whose object was already destroyed is still taken off
         // the list.
-        if (deathRing.gameObject)
+        if (deathRing != null && deathRing.gameObject)
         {
             deathRing.Destroy();
         }

@@ -77,7 +77,7 @@ public class DeathStickController : IController
     {
         // Uses Unity's null check so a stick whose object was already destroyed is still taken off
         // the list.
-        if (deathStick.gameObject)
+        if (deathStick != null && deathStick.gameObject)
         {
             deathStick.Destroy();
         }

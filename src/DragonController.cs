@@ -76,7 +76,7 @@ public class DragonController : IController
     {
         // Uses Unity's null check so a dragon whose object was already destroyed is still taken
         // off the list.
-        if (dragon.gameObject)
+        if (dragon != null && dragon.gameObject)
         {
             dragon.Destroy();    
         }

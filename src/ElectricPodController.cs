@@ -107,7 +107,7 @@ public class ElectricPodController : IController
 
     public void RemoveElectricPod(ElectricPod pod)
     {
-        if (pod.gameObject)
+        if (pod != null && pod.gameObject)
         {
             pod.Destroy();    
         }

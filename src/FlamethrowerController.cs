@@ -106,7 +106,7 @@ public class FlamethrowerController : IController
     {
         // Uses Unity's null check so a flamethrower whose object was already destroyed is still
         // taken off the list.
-        if (flamethrower.gameObject)
+        if (flamethrower != null && flamethrower.gameObject)
         {
             flamethrower.Destroy();
         }

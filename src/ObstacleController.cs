@@ -112,7 +112,7 @@ public class ObstacleController : IController
 	/// </summary>
 	public void RemoveObstacle(Obstacle_Normal obstacle)
 	{
-		if(obstacle.gameObject)
+		if(obstacle != null && obstacle.gameObject)
 		{
 			obstacle.Destroy();
 		}

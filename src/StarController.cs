@@ -128,7 +128,7 @@ public class StarController : IController
     /// </summary>
     public void RemoveStar(Star star)
     {
-        if(star.gameObject)
+        if(star != null && star.gameObject)
         {
             star.Destroy();
         }

@@ -65,7 +65,7 @@ public class WindBladeController : IController
     /// </summary>
     public void RemoveWindBlade(WindBlade windBlade)
     {
-        if (windBlade.gameObject)
+        if (windBlade != null && windBlade.gameObject)
         {
             windBlade.Destroy();
         }
