@@ -162,10 +162,10 @@ public class ElectricPod : MoveableObject
     public bool SetConnectPod(ElectricPod connectPod)
     {
         _childPod = connectPod;
-        // The child is told about the current state before the beam is forced on, so it gets an
-        // "on" notice even if this pod was already on.
+        // The child is told about the current state before the beam is switched on (off when no
+        // pod was found), so it gets an "on" notice even if this pod was already on.
         SetChildElectricityStatus(_isElectricityOn);
-        SetElectiricityStatus(true);
+        SetElectiricityStatus(_childPod != null);
 
         bool validated = (_childPod != null);
         objLine.SetActive(validated);
