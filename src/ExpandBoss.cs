@@ -65,9 +65,12 @@ public class ExpandBoss : SkillStar
     protected override void DoEnterIdle()
     {
         base.DoEnterIdle();
-        // Kills tweens with this id, including a grow still running, so the shrink to 1 does not
-        // fight another scale tween.
+        // Kills tweens with this id and stops a grow still running, so the shrink to 1 does not
+        // fight another scale change.
         DOTween.Kill(this);
+        StopCoroutine("DoAnim");
+        if (root != null)
+            Utility.CustomSetActive(root.gameObject, true);
         transform.DOScale(new Vector3(1, 1, 1), 0.5f).SetEase(Ease.OutCubic).SetId(this).Play();
     }
 
