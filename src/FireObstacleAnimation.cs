@@ -49,6 +49,7 @@ public class FireObstacleAnimation : MonoBehaviour {
 			return;
 		}
 		KillTweens();
+		isDissipating = false;
 		isPlaying = true;
 		emitCount = 0f;
 		maxEmitCount = oMaxEmitCount;
