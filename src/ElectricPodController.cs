@@ -66,7 +66,7 @@ public class ElectricPodController : IController
         var electricPod = AddElectricPod(data.bornPosition, data.bornAngle, data.GetMoveAngle(), data.rotateType, 
             data.rotateSpeed, data.moveSpeed, data.pathData, data.unbinded, data.podID);
         // Only a positive connect id links the pod to a partner and starts its on/off cycle.
-        if (data.connectId > 0)
+        if (electricPod != null && data.connectId > 0)
         {
             electricPod.SetElectiricity(data.connectId, data.delayStar, data.onDuration, data.offDuration, data.isLoop, data.delayLoop);    
         }

@@ -63,8 +63,9 @@ public class FlamethrowerController : IController
     public Flamethrower AddFlamethrower(CLaser data, float rotateSpeed, float moveSpeed)
     {
         var flamethrower = AddFlamethrower(data.bornPosition, data.bornAngle, data.GetMoveAngle(), data.rotateType, rotateSpeed, moveSpeed, data.pathData, data.unbinded, data.width, data.length);
-        // Called without a null check on the spawned flamethrower.
-        flamethrower.SetFlame(data.delayStar, data.onDuration, data.offDuration, data.isLoop, data.delayLoop);
+        // Called only when a flamethrower was spawned.
+        if (flamethrower != null)
+            flamethrower.SetFlame(data.delayStar, data.onDuration, data.offDuration, data.isLoop, data.delayLoop);
         return flamethrower;
     }
 
