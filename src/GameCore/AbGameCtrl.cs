@@ -73,9 +73,10 @@ namespace GameCore
                             // The offset goes back to 0 so that Read parses the whole file, header
                             // included.
                             offsetC = 0;
-                            resConfig = new AbResConfig();
-                            resConfig.abCtrl = this;
-                            resConfig.Read(dataC, ref offsetC);
+                            AbResConfig cConfig = new AbResConfig();
+                            cConfig.abCtrl = this;
+                            cConfig.Read(dataC, ref offsetC);
+                            resConfig = cConfig;
                         }
                     }
 
