@@ -31,6 +31,7 @@ namespace GameCore
             IsDone = false;
             mAsync = null;
             bundle = null;
+            sceneLoaded = null;
         }
 
         protected override void Init()
@@ -78,6 +79,7 @@ namespace GameCore
             {
                 sceneLoaded += finishDelegate;
             }
+            mAsync = SceneManager.LoadSceneAsync(sceneName);
         }
 
         public void LoadBundleSceneSync(string tag, string sceneAssetName, string levelName, UnityEngine.Events.UnityAction<Scene, LoadSceneMode> finishDelegate = null)
