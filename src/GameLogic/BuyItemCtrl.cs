@@ -247,7 +247,7 @@ namespace GameLogic
                 btnPlay.onClick.AddListener(OnPlayClick);
                 originPos = root.anchoredPosition;
                 Utility.CustomSetActive(container.gameObject, false);
-                atlas = CAtlasMgr.Instance.Get(enAtlas.Share);
+                atlas = CAtlasMgr.Instance.Get(enAtlas.Item);
             }
 
             public override void Close(Action callback = null)
