@@ -23,6 +23,7 @@ namespace GameLogic
 
         public float lastUpdateTime;
         public float lastSaveTime;
+        private bool uploadPending;
         
         protected override void Init()
         {
@@ -38,6 +39,19 @@ namespace GameLogic
             HotfixMgr.Instance.onUpdate -= Update;
             
             Save();
+            if (uploadPending)
+                Upload(PlayerPrefs.GetString("PlayerData"));
+        }
+
+        private void Upload(string json)
+        {
+            lastSaveTime = Time.time;
+            uploadPending = false;
+            UniHttp.SaveData(json, (code, msg) =>
+            {
+                if (code != 0)
+                    uploadPending = true;
+            });
         }
 
         private void Update()
@@ -46,6 +60,9 @@ namespace GameLogic
                 return;
             
             lastUpdateTime = Time.time;
+
+            if (uploadPending && Time.time - lastSaveTime > 60)
+                Save();
             
             if(!login)
                 return;
@@ -187,12 +204,10 @@ namespace GameLogic
             
             string json = TinyJson.JSON.JSONWriter.ToJson(data);
             json = StringUtils.Encrypt(json);
+            uploadPending = true;
             if (Time.time - lastSaveTime > 60)
             {
-                lastSaveTime = Time.time;
-                UniHttp.SaveData(json, (code, msg) =>
-                {
-                });
+                Upload(json);
             }
             
             PlayerPrefs.SetString("PlayerData", json);

@@ -99,6 +99,31 @@ namespace Game.Tests
             });
         }
 
+        // A save made within a minute of the last upload is not sent at once; once the minute is over, the game sends it,
+        // so the server (which a login on a new device loads) holds the player's latest items.
+        [Fact]
+        public void ASaveWithinAMinuteOfTheLastUploadReachesTheServerOnceTheMinuteIsOver()
+        {
+            var game = InProcessGame.Map();
+            using (game.NewSave())
+            {
+                game.Do(() =>
+                {
+                    var player = CSingleton<PlayerData>.Instance;
+                    player.AddItemNum(1002, 1234);
+                    player.lastSaveTime -= 61f;
+                    player.lastUpdateTime = -10f;
+                    CSingleton<HotfixMgr>.Instance.Update();
+                });
+                game.Frames(60);
+                string saved = null;
+                game.Do(() => UniHttp.LoadData((code, json) => saved = code == 0 ? json : ""));
+                Assert.True(game.Until(() => saved != null));
+                var data = Json.JSONParser.FromJson<SvrData>(StringUtils.Decrypt(saved));
+                Assert.Equal(1284, data.itemMap[1002].num);
+            }
+        }
+
         [Fact]
         public void DailyCountersResetOncePastTheNextResetMoment()
         {
