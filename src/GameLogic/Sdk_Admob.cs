@@ -227,7 +227,11 @@ namespace GameLogic
         public void HandleAdLoaded(object sender, EventArgs args)
         {
             _hasBannerAd = true;
-            UIMgr.Get(UUID.Game).Call("OnBannerAdLoaded");
+            GameCore.CSingleton<CTimerManager>.Instance.AddTimer(0, 1, delegate (int _)
+            {
+                UIMgr.Get(UUID.Game).Call("OnBannerAdLoaded");
+            }
+            );
         }
 
         public void HandleAdFailedToLoad(object sender, AdFailedToLoadEventArgs args)
@@ -237,7 +241,11 @@ namespace GameLogic
 
         public void HandleAdOpened(object sender, EventArgs args)
         {
-            SdkMgr.Get(SdkID.AppsFlyer).SendMessage("af_banner_click");
+            GameCore.CSingleton<CTimerManager>.Instance.AddTimer(0, 1, delegate (int _)
+            {
+                SdkMgr.Get(SdkID.AppsFlyer).SendMessage("af_banner_click");
+            }
+            );
         }
 
         public void HandleAdClosed(object sender, EventArgs args)
@@ -264,8 +272,9 @@ namespace GameLogic
             AdFailedToLoadEventArgs args)
         {
 
-            GameCore.CSingleton<CTimerManager>.Instance.AddTimer(0, 1, delegate (int _)
+            GameCore.CSingleton<CTimerManager>.Instance.AddTimer(10000, 1, delegate (int _)
             {
+                RequestInterstitial();
             }
         );
         }
