@@ -42,6 +42,7 @@ namespace GameLogic
             public override void Show(Action callback = null)
             {
                 Utility.CustomSetActive(this.container.gameObject, true);
+                root.DOKill();
                 root.transform.localScale = Vector3.zero;
                 root.DOScale(Vector3.one, 0.5f).SetUpdate(true).OnComplete(() =>
                 {

@@ -1,4 +1,4 @@
-// Stand-in for DG.Tweening.ShortcutExtensions (DOTween): tweens on Transform, Material and AudioSource.
+// Stand-in for DG.Tweening.ShortcutExtensions (DOTween): tweens on Transform, Material and AudioSource, and DOKill on a component.
 using System;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
@@ -60,6 +60,11 @@ namespace DG.Tweening
         public static Tweener DOPitch(this AudioSource target, float endValue, float duration)
         {
             return Make(target, () => target.pitch, p => target.pitch = p, endValue, duration, LerpFloat);
+        }
+
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return DOTween.Kill(target, complete);
         }
 
         internal static float LerpFloat(float a, float b, float t) { return a + (b - a) * t; }
