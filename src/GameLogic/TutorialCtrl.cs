@@ -91,6 +91,7 @@ namespace GameLogic
                 // multiplied by the form scale; the size is not.
                 case "ShowDialog_Begin":
                     Utility.CustomSetActive(view.dlgRoot.gameObject, true); 
+                    view.dlgRoot.DOKill();
                     view.dlgRoot.alpha = 0;
                     // SetUpdate(true) runs the fade on unscaled time, so it still plays while the
                     // game is paused through timeScale.
@@ -126,7 +127,7 @@ namespace GameLogic
                     break;
                 case "ShowDialog_End": 
                     // The root is hidden only after the fade ends; a ShowDialog_Begin within that
-                    // half second is turned off when the old fade completes.
+                    // half second stops the old fade before it completes.
                     view.dlgRoot.DOFade(0, 0.5f).SetUpdate(true).OnComplete(() => { 
                         Utility.CustomSetActive(view.dlgRoot.gameObject, false);
                     }).Play();
@@ -145,6 +146,7 @@ namespace GameLogic
                     break;
 
                 case "TouchMask_FadeIn": 
+                    view.touchMaskRoot.DOKill();
                     view.touchMaskRoot.alpha = 0;
                     view.touchMaskRoot.DOFade(1, 0.5f).SetUpdate(true).Play();
                     // The mask is enabled right away so it blocks touches from the first frame,
@@ -161,6 +163,7 @@ namespace GameLogic
                 case "FadeMask_FadeIn":
                     {
                         var bg = view.fadeMask;
+                        bg.DOKill();
                         Utility.CustomSetActive(bg.gameObject, true);
                         Color c = bg.color;
                         c.a = 0;
