@@ -12,6 +12,7 @@ namespace GameLogic {
     public class UIBinding {
         private Dictionary<string, Transform> m_uiNodeDict = new Dictionary<string, Transform>();
         private Dictionary<Text, string> m_labels = new Dictionary<Text, string>();
+        private bool m_scanned;
 
         public Transform transform {
             get { return m_rootTrans; }
@@ -25,6 +26,7 @@ namespace GameLogic {
             m_rootTrans = t;
             m_uiNodeDict.Clear();
             m_labels.Clear();
+            m_scanned = false;
         }
 
         public void ScanRecursively(Transform parent) {
@@ -61,10 +63,10 @@ namespace GameLogic {
 
         public Transform this[string name, bool ignoreNull = false] {
             get {
-                // The scan runs lazily on the first lookup. An empty dictionary is taken to mean
-                // nothing has been scanned yet.
-                if (m_uiNodeDict.Count == 0) {
+                // The scan runs lazily on the first lookup after Init.
+                if (!m_scanned) {
                     ScanRecursively(m_rootTrans);
+                    m_scanned = true;
                 }
                 Transform nodeTransform;
                 if (m_uiNodeDict.TryGetValue(name, out nodeTransform)) {
