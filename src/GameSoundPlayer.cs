@@ -45,6 +45,7 @@ public class GameSoundPlayer : MonoBehaviour
 	            // Starts silent. After the delay the tween raises _audioVolume, and OnAudioUpdate
 	            // copies it to the source each step. A delay with no fade plays silently until the
 	            // zero-length tween jumps to full volume.
+	            KillTween();
 	            _source.volume = _audioVolume = 0;
 	            // Prop names the field by string, so _audioVolume must keep this exact name.
 	            _tweener = HOTween.To(this, fadeIn, new TweenParms()
