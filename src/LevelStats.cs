@@ -76,7 +76,7 @@ public class LevelStats
     #endregion
 
     /// <summary>
-    /// Builds every per-stage array with stageCount slots and an empty dictionary in each slot.
+    /// Builds every per-stage array with stageCount slots and a dictionary in each slot holding every enum key at 0.
     /// </summary>
     public LevelStats(GameController controller)
     {
@@ -109,6 +109,15 @@ public class LevelStats
             _bonusThrowCounts[i] = new Dictionary<BonusType, int>();
             _bonusUseCounts[i] = new Dictionary<BonusType, int>();
             _bonusMissCounts[i] = new Dictionary<BonusType, int>();
+
+            foreach (BonusType type in Enum.GetValues(typeof (BonusType)))
+            {
+                _bonusUseCounts[i][type] = 0;
+                _bonusThrowCounts[i][type] = 0;
+                _bonusMissCounts[i][type] = 0;
+            }
+            foreach (BoosterType type in Enum.GetValues(typeof (BoosterType)))
+                _boosterUseCount[i][type] = 0;
 
             _activeBonusesWhenStageComplete[i] = BonusType.None;
             _activeBoostersWhenStageComplete[i] = BoosterType.None;
@@ -286,7 +295,7 @@ public class LevelStats
     public int GetTotalBonusThrowCount()
     {
         int total = 0;
-        // Before any clear the dictionaries are empty and this sum is 0.
+        // Before any clear every value is 0 and this sum is 0.
         foreach (var bType in _bonusThrowCounts[0].Values)
             total += bType;
 
@@ -308,7 +317,7 @@ public class LevelStats
 
     public int GetBonusThrowCount(BonusType type)
     {
-        // The indexer throws KeyNotFoundException until a clear has added every BonusType key.
+        // Every BonusType key is added at construction, so the indexer finds it.
         return _bonusThrowCounts[0][type];
     }
 
@@ -438,7 +447,7 @@ public class LevelStats
 
     public int GetBoosterUseCount(BoosterType type)
     {
-        // Throws for any booster type that has no key yet; the clear methods zero existing keys
+        // Every BoosterType key is added at construction; the clear methods zero existing keys
         // but never add new ones.
         return _boosterUseCount[0][type];
     }
