@@ -171,6 +171,7 @@ public class CLevelItem
         }
         SetScale(stars, scale);
         SetScale(obs_normal, scale);
+        SetScale(obs_move, scale);
         SetScale(lasers, scale);
         SetScale(electricPods, scale);
         SetScale(deathRings, scale);
