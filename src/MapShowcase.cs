@@ -52,6 +52,7 @@ public class MapShowcase
         if (chapterCfg != null)
         {
             var asset = ABSystem.Instance.LoadImme(AbTag.Map, enResType.UITexture, "assets/bundle/sprites/chapter/shape/" + chapterCfg.Shape + ".png", true);
+            materials[1] = new Material(shapeMat);
             materials[1].mainTexture = asset.resTexture2D;
         }
       
