@@ -534,7 +534,7 @@ public class MeshCreatorHelper
 			}
 		}
 
-		result.isSlice2Tangled = AreAddedEdgesTangled(tmpSlicePoints2, firstPoint1.index, lastPoint1.index);
+		result.isSlice2Tangled = AreAddedEdgesTangled(tmpSlicePoints2, lastPoint1.index, firstPoint1.index);
 
 		// The two pieces are copied out and the shared static lists cleared, so each call starts
 		// empty; the static buffers make this class unsafe to run from more than one thread at
