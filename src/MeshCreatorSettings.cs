@@ -26,6 +26,8 @@ public class MeshCreatorSettings
     {
         this.height = settings.height;
         this.frontInset = settings.frontInset;
+        this.uvModel = settings.uvModel;
+        this.textureSzie = settings.textureSzie;
     }
 
     public MeshCreatorSettings(float anUpperHeight, float anUpperInset)
@@ -71,6 +73,8 @@ public class MeshCreatorSettings
         MeshCreatorSettings retVal = new MeshCreatorSettings();
         retVal.height = this.height;
         retVal.frontInset = this.frontInset;
+        retVal.uvModel = this.uvModel;
+        retVal.textureSzie = this.textureSzie;
         return retVal;
     }
 
