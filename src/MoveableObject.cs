@@ -303,6 +303,7 @@ public class MoveableObject : ObjectOnShape
         float oldPercentOnPath = percentOnPath; // totaltime%
         float oldPositionOnPath = positionOnPath;// distance
         float oRotationAngle = _rotationAngle; //角度
+        Vector3 oldPosition = _position;
         bool changeRotation = false;
         bool dirChanged = false;
 
@@ -481,7 +482,7 @@ public class MoveableObject : ObjectOnShape
             percentOnPath = oldPercentOnPath;
             positionOnPath = oldPositionOnPath;
 
-            UpdatePositionAndRotation(_position, oRotationAngle);
+            UpdatePositionAndRotation(oldPosition, oRotationAngle);
             _rotationAngle = oRotationAngle;
         }
 
