@@ -64,7 +64,10 @@ public class MusicManager : MonoBehaviour
         DOTween.Kill(this);
         // Asking for the clip already assigned keeps it playing without a restart.
         if (source.clip == clip)
+        {
+            SetVolume(volume != -1 ? volume : defaultVolume);
             return;
+        }
 
         source.clip = clip;
         source.loop = loop;
