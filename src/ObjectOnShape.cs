@@ -111,7 +111,7 @@ public class ObjectOnShape : MonoBehaviour
         this._unbinded = unbinded;
 
         // 修改层级
-        gameObject.layer = shape.gameObject.layer;
+        if (shape != null) gameObject.layer = shape.gameObject.layer;
 
         transform.parent = parent;
 
