@@ -96,8 +96,8 @@ public class ObstacleController : IController
         Obstacle_Normal obstacle = resultObj.GetComponent<Obstacle_Normal>();
 
         BoundaryShape shape = GameController.active.boundaryShape;
-        // The unbinded argument is ignored here and false is passed instead.
-        obstacle.Init(GameController.active, shape, shape.obstacleContainer, bornPosition, bornAngle, moveAngle, rotateType, rotateSpeed, moveSpeed, pathData, false, shapePoints, this.type);
+        // The unbinded argument is passed through to the obstacle.
+        obstacle.Init(GameController.active, shape, shape.obstacleContainer, bornPosition, bornAngle, moveAngle, rotateType, rotateSpeed, moveSpeed, pathData, unbinded, shapePoints, this.type);
         _obstacles.Add(obstacle);
 
         resultObj.name = "Obstacle " + _obstacles.Count;
