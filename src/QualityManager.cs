@@ -52,9 +52,11 @@ public class QualityManager
 		{
 			_init = true;
 		
+			if ( PlayerPrefs.HasKey(batterySaveModeKey) )
+				_batterySaveMode = PlayerPrefs.GetString(batterySaveModeKey) == Utils.ConvertToShortString(true);
+
 			// Save is false here because the value was just read from PlayerPrefs. The battery
-			// save key is never read back, so the flag at this point is still the static default
-			// of false.
+			// save flag has been restored from its saved key above, if one exists.
 			if ( PlayerPrefs.HasKey(qualityPresetKey) ) 
 				SetQuality( GetQualitySettings(PlayerPrefs.GetString(qualityPresetKey)), _batterySaveMode, false);
 		}
