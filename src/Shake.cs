@@ -118,8 +118,8 @@ public class Shake : MonoBehaviour
 					}
 				}
 
-				// x and y are the random offset itself, and only z is kept from the rest position.
-				pos = Random.insideUnitCircle * curMagnitude;
+				// x and y are the random offset around the rest position, and z is kept from it.
+				pos = defaultPos + (Vector3)(Random.insideUnitCircle * curMagnitude);
 				pos.z = defaultPos.z;
 
 				transform.position = pos;
