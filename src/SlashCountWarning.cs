@@ -136,6 +136,12 @@ public class SlashCountWarning : MonoBehaviour
 
 			StopBlink();
 
+			if (alphaTweener != null)
+			{
+				HOTween.Kill(alphaTweener);
+				alphaTweener = null;
+			}
+
 			if (withAnimation)
 			{
 				var tp = new TweenParms();
@@ -228,6 +234,8 @@ public class SlashCountWarning : MonoBehaviour
             _alpha = 0f;
 
 			_alphaFactor = 1f;
+
+			type = WarningTypes.None;
 
             LineVisible(false);
 
