@@ -20,6 +20,7 @@ public class SoundManager : MonoBehaviour
         public AudioClip sound;
     }
     protected AudioSource source;
+    private float defaultPitch = 1f;
     public List<SoundItem> sounds;
     private static SoundManager _instance;
     public static SoundManager Instance
@@ -34,6 +35,7 @@ public class SoundManager : MonoBehaviour
         // Last Awake wins; the instance is not checked for duplicates.
         _instance = this;
         source = GetComponent<AudioSource>();
+        defaultPitch = source.pitch;
         // Starts from the saved setting; later changes arrive through OnSoundStatusChanged.
         isEnabled = GameDataMgr.Instance.isSoundEnabled;
     }
@@ -50,6 +52,7 @@ public class SoundManager : MonoBehaviour
     {
         if (isEnabled && audio != null)
         {
+            source.pitch = defaultPitch;
             source.PlayOneShot(audio, volume);
         }
     }
@@ -59,10 +62,9 @@ public class SoundManager : MonoBehaviour
     {
         if (isEnabled && audio != null)
         {
-            source.PlayOneShot(audio, volume);
-            // Pitch is set after the shot starts, so it applies to the source from then on,
-            // including later plays.
+            // Pitch is set on the shared source before the shot; the other overloads restore the default.
             source.pitch = pitch;
+            source.PlayOneShot(audio, volume);
         }
     }
 
