@@ -41,6 +41,8 @@ public class TutorialHand
 
 	private VectorLine dashline;
 
+	private DG.Tweening.Sequence slashSequence;
+
 	public TutorialHand( GameObject go)
 	{
 		this.gameObject = go;
@@ -122,7 +124,9 @@ public class TutorialHand
 		{
 			if (this.animType == HandAnimType.Slash)
 			{
+				this.KillSlashSequence();
 				this.FadeOutDashline(0.2f, new TweenDelegate.TweenCallback(this.DestroyDashline));
+				this.isPlaying = false;
 			}
 			else if (this.animType == HandAnimType.Tap)
 			{
@@ -141,7 +145,17 @@ public class TutorialHand
 		// instance.
 		UnityEngine.Object.Destroy(this.gameObject);
 		this.UnregisterEvents();
+		this.KillSlashSequence();
 		this.DestroyDashline();
+	}
+
+	private void KillSlashSequence()
+	{
+		if (this.slashSequence != null)
+		{
+			this.slashSequence.Kill();
+			this.slashSequence = null;
+		}
 	}
 
 	private void Pause()
@@ -165,6 +179,7 @@ public class TutorialHand
 		// Loops forever: slide, fade the hand, restart. It is kept alive after each pass instead
 		// of auto-killed.
 		s.SetLoops(-1, DG.Tweening.LoopType.Restart).SetAutoKill(autoKillOnCompletion: false).Play();
+		this.slashSequence = s;
 	}
 
 	private void OnSlashSlideStart()
@@ -192,7 +207,10 @@ public class TutorialHand
 	{
 		// The line fades after each slide. OnSlashSlideStart makes it opaque again for the next
 		// pass.
-		this.FadeOutDashline(0.4f, null);
+		if (this.dashline != null)
+		{
+			this.FadeOutDashline(0.4f, null);
+		}
 	}
 
 	private void FadeOutDashline(float time, TweenDelegate.TweenCallback OnCompleteFuncName = null)
