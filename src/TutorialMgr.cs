@@ -18,6 +18,7 @@ public class TutorialMgr : CSingleton<TutorialMgr>
 {
     private Queue<TutorialData> tutorials = new Queue<TutorialData>();
     private TutorialData curTutorial;
+    private bool bonusTutorialQueued;
 
     protected override void Init()
     {
@@ -129,8 +130,8 @@ public class TutorialMgr : CSingleton<TutorialMgr>
     }
 
     /// <summary>
-    /// Every thrown bonus tries to queue a tutorial; CreateTutorial_Bonus itself filters by level
-    /// and by the shown-once key.
+    /// Every thrown bonus tries to queue a tutorial; CreateTutorial_Bonus itself filters by level,
+    /// by the shown-once key and by one already queued.
     /// </summary>
     void OnBonusThrowed(Bonus bonus)
     {
@@ -139,6 +140,9 @@ public class TutorialMgr : CSingleton<TutorialMgr>
 
     void OnGameExit()
     {
+        tutorials.Clear();
+        bonusTutorialQueued = false;
+        DOTween.Kill(this);
         if (curTutorial == null)
         {
             return;
@@ -338,6 +342,11 @@ public class TutorialMgr : CSingleton<TutorialMgr>
         {
             return;
         }
+        if (bonusTutorialQueued)
+        {
+            return;
+        }
+        bonusTutorialQueued = true;
 
         // Stays false until the action's enter has run, so a target click arriving before the
         // tutorial is active is ignored.
@@ -351,7 +360,7 @@ public class TutorialMgr : CSingleton<TutorialMgr>
         // Game speed eases to 0 over 1 second on unscaled time (SetUpdate(true)), so the tween
         // still finishes while time is slowed; the tutorial is queued only after the game has
         // stopped.
-        DOTween.To(() => GameController.active.gameSpeed, f => GameController.active.gameSpeed = f, 0, 1).SetUpdate(true).OnComplete(() =>
+        DOTween.To(() => GameController.active.gameSpeed, f => GameController.active.gameSpeed = f, 0, 1).SetUpdate(true).SetId(this).OnComplete(() =>
         {
             tutorials.Enqueue(data);
 

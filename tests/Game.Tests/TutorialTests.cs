@@ -186,13 +186,20 @@ namespace Game.Tests
                     PlayerPrefs.DeleteKey("Tutorial_Slash");
                     gameReady.Invoke(mgr, null);
                     Assert.Equal(before + 2, queue.Count);
+
+                    // Left while a lesson still waits in the queue: the exit drops it, so it does not come up in a later game.
+                    gc.levelData = new CLevelItem { levelID = 1 };
+                    gameReady.Invoke(mgr, null);
+                    Assert.Equal(before + 3, queue.Count);
+                    typeof(TutorialMgr).GetMethod("OnGameExit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mgr, null);
+                    Assert.Empty(queue);
                 }
                 finally
                 {
                     // Put the manager back as it was.
                     var kept = new List<TutorialData>(queue);
                     queue.Clear();
-                    for (int i = 0; i < before; i++) queue.Enqueue(kept[i]);
+                    for (int i = 0; i < before && i < kept.Count; i++) queue.Enqueue(kept[i]);
                     activeField.SetValue(null, was);
                 }
             });
