@@ -182,9 +182,9 @@ public class WindBlade : MoveableObject {
     {
         for (int i = 0; i < _bladeCount; i++) {
             for (int j = 0; j < oBladePoints[i].Length; j++) {
-                // The outline is rotated by the hazard's angle, not by the blade's own angle, and
+                // The outline is rotated by the blade's own angle, and
                 // then moved to the centre plus the blade's offset.
-                bladePoints[i][j] = ShapePoint.Rotate(oBladePoints[i][j], _rotationAngle) + new Vector2(_position.x, _position.y) + new Vector2(blades[i].localPosition.x, blades[i].localPosition.y);
+                bladePoints[i][j] = ShapePoint.Rotate(oBladePoints[i][j], blades[i].localEulerAngles.z) + new Vector2(_position.x, _position.y) + new Vector2(blades[i].localPosition.x, blades[i].localPosition.y);
             }   
         }
     }
