@@ -18,7 +18,7 @@ namespace miraTo{
 
 			// Builds a prism with an inset bevel: top quad p1..p4, walls down by height, and a
 			// bevelled base c0..c3 that sits radiusHeight lower.
-			Vector3 p0 = new Vector3(-length*pivot.x, width*pivot.x, (height+radiusHeight)*pivot.z);
+			Vector3 p0 = new Vector3(-length*pivot.x, width*pivot.y, (height+radiusHeight)*pivot.z);
 			Vector3 p1 = p0;
 			Vector3 p2 = new Vector3(p0.x+length, p0.y, p0.z);
 			// The slanted ends pull in by width / tan(angle); an angle of 90 gives a straight end,
@@ -27,9 +27,9 @@ namespace miraTo{
 			Vector3 p4 = new Vector3(p0.x-1f/Mathf.Tan(angleL)*width, p0.y-width, p0.z);
 			
 			Vector3 p0Bottom = new Vector3(p0.x, p0.y, p0.z-height);
-			Vector3 p1Bottom = new Vector3(p1.x, p1.y, p1.z-height);
-			Vector3 p2Bottom = new Vector3(p2.x, p2.y, p2.z-height);
-			Vector3 p3Bottom = new Vector3(p3.x, p3.y, p3.z-height);
+			Vector3 p1Bottom = new Vector3(p2.x, p2.y, p2.z-height);
+			Vector3 p2Bottom = new Vector3(p3.x, p3.y, p3.z-height);
+			Vector3 p3Bottom = new Vector3(p4.x, p4.y, p4.z-height);
 			Vector3 p4Bottom = new Vector3(p4.x, p4.y, p4.z-height);
 			
 			// The bevel corners use half of each corner angle so the inset follows the corner
