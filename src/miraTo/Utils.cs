@@ -47,6 +47,7 @@ namespace miraTo
 			{
 				to = new Mesh();
 			}
+			to.Clear();
 
 			// Vertices are set before triangles because Unity checks triangle indices against the
 			// current vertex count.
