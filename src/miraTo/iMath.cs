@@ -917,8 +917,8 @@ namespace miraTo
             }
             else
             {
-                index = count - index;
-                for (int i = index; i < count; i++)
+                index = Mathf.CeilToInt(count * percent) - 1;
+                for (int i = index; i >= 0; i--)
                 {
                     currentPercent -= percentIncrement;
                     if (currentPercent < 0)
