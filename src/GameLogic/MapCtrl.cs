@@ -357,6 +357,9 @@ namespace GameLogic {
 
 			public override void Close(System.Action callback = null)
 			{
+				// A popup already closing ignores another close, so its callback runs once.
+				if (!isShow) return;
+				base.Close();
 				CSingleton<EscKeyHandlerMgr>.Instance.UnRegisterBackupKey(enumEscKeyHandlerSort.enumEscKeyHandlerSort_MapGetGift);
 				var scale = uiCtrl.view.uiform.GetScale();
 				this.root.DOLocalMoveY(2600 * scale.y, 0.6f).SetEase(Ease.Linear).OnComplete(() =>
@@ -380,6 +383,7 @@ namespace GameLogic {
 
 			public override void Show(System.Action callback = null)
 			{
+				base.Show();
 				var scale = uiCtrl.view.uiform.GetScale();
 				// The popup starts 2000 units above the screen, scaled by the UI form, and bounces
 				// down to its original y.
@@ -534,6 +538,7 @@ namespace GameLogic {
 
 			public override void Show(System.Action callback = null)
 			{
+				base.Show();
 				var scale = uiCtrl.view.uiform.GetScale();
 				this.root.anchoredPosition = new Vector2(0, 2000 * scale.y);
 				Utility.CustomSetActive(this.container.gameObject, true);
@@ -556,6 +561,7 @@ namespace GameLogic {
 
 			public override void Close(System.Action callback = null)
 			{
+				base.Close();
 				var scale = uiCtrl.view.uiform.GetScale();
 				// The popup slides out above the screen, scaled to the UI form.
 				this.root.DOLocalMoveY(2600 * scale.y, 0.6f).SetEase(Ease.Linear).SetUpdate(true).OnComplete(() =>
@@ -572,8 +578,8 @@ namespace GameLogic {
 
 			private void OnUseVideoClick()
 			{
-				// When no video uses are left for today, clicks do nothing.
-				if (CSingleton<PlayerData>.Instance.data.dailyData.addEnergyUseVideo <= 0)
+				// When no video uses are left for today, or the popup is closing, clicks do nothing.
+				if (!isShow || CSingleton<PlayerData>.Instance.data.dailyData.addEnergyUseVideo <= 0)
 				{
 					return;
 				}

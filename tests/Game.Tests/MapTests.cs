@@ -196,6 +196,7 @@ namespace Game.Tests
                     Player.data.dailyData.addEnergyUseVideo = 1;
                 });
                 Click("@Engery");
+                game.Click("@Pupop_Energy", "win/video/btn");
                 Click("@Pupop_Energy", "win/video/btn");
                 Assert.Equal(3, game.Do(() => Count(1001)));
                 Assert.Equal(0, game.Do(() => Player.data.dailyData.addEnergyUseVideo));
@@ -251,6 +252,8 @@ namespace Game.Tests
                 Assert.Contains("btnVideo (click)", popup);
                 Assert.DoesNotContain("btnCollect", popup);
                 Assert.Matches("tpl\\(Clone\\)\\s+icon\\s+text \"50\"", popup);
+                // A second tap while the popup slides away collects nothing more.
+                game.Click("btnVideo");
                 Click("btnVideo");
                 Assert.Equal(150, game.Do(() => Count(1003)));
                 Assert.Equal(new[] { 1 }, game.Do(() => Player.data.dailyData.gift.ToArray()));
