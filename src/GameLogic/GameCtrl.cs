@@ -602,6 +602,7 @@ namespace GameLogic
             public void Reset()
             {
                 Utility.CustomSetActive(container.gameObject, false);
+                isShow = false;
             }
             public UIPausePopup(GameCtrl uiCtrl)
             {
@@ -739,6 +740,7 @@ namespace GameLogic
             public void Reset()
             {
                 Utility.CustomSetActive(container.gameObject, false);
+                isShow = false;
             }
 
             public UIFailPopup(GameCtrl uiCtrl)
@@ -1122,6 +1124,7 @@ namespace GameLogic
             public void Reset()
             {
                 Utility.CustomSetActive(container.gameObject, false);
+                isShow = false;
             }
 
             public UISaveMePopup(GameCtrl uiCtrl)
@@ -1261,6 +1264,7 @@ namespace GameLogic
             public void Reset()
             {
                 Utility.CustomSetActive(container.gameObject, false);
+                isShow = false;
             }
 
             public UIAddHpPopup(GameCtrl uiCtrl)
@@ -1361,6 +1365,7 @@ namespace GameLogic
             public void Reset()
             {
                 Utility.CustomSetActive(container.gameObject, false);
+                isShow = false;
             }
 
             public UISkipPopup(GameCtrl uiCtrl)

@@ -127,6 +127,12 @@ namespace Game.Tests
                 var again = game.Screen();
                 Assert.DoesNotContain("@Popup_Fail", again);
                 Assert.Contains("@Hear_Num \"3\"", again);
+                // Back in the new play pauses it: the fail popup no longer counts as shown.
+                game.Run("key Escape");
+                game.Run("wait 60");
+                Assert.Contains("@Popup_Pause", game.Screen());
+                game.Run("click BtnResume");
+                game.Run("wait 60");
 
                 // Won this time and back to the map: the failed play cost one energy of five, the won one none.
                 game.Run(CutTop);
