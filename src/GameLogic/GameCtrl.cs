@@ -1322,9 +1322,15 @@ namespace GameLogic
             {
                 SdkMgr.Get(SdkID.Admob).SendMessage("ShowRewardBasedVideo", new Action<bool>((bool bSuc) =>
                 {
-                    // The bSuc flag is not checked in this callback.
-                    Singleton<GameLogicMgr>.Instance.game.SetSwordCount(3,false);
-                    Singleton<GameLogicMgr>.Instance.game.RefreshStage();
+                    // Only a video that reports success closes the popup and grants the swords.
+                    if (bSuc)
+                    {
+                        Close(() =>
+                        {
+                            Singleton<GameLogicMgr>.Instance.game.SetSwordCount(3,false);
+                            Singleton<GameLogicMgr>.Instance.game.RefreshStage();
+                        });
+                    }
                 }));
             }
 
@@ -1421,7 +1427,11 @@ namespace GameLogic
             {
                 SdkMgr.Get(SdkID.Admob).SendMessage("ShowRewardBasedVideo", new Action<bool>((bool bSuc) =>
                 {
-                    uiCtrl.NextLevel();
+                    // Only a video that reports success skips the level.
+                    if (bSuc)
+                    {
+                        uiCtrl.NextLevel();
+                    }
                 }));
             }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using GameCore;
 using GameLogic;
+using Host;
 using UnityEngine;
 using Xunit;
 
@@ -306,6 +307,45 @@ namespace Game.Tests
                 Assert.Contains("Close", EndOfLevelTests.LevelCard(map, 3));
             }
             finally { game.Do(() => { Player.data = data; Player.Save(); }); }
+        }
+
+        // A rewarded video that reports failure grants nothing: the extra-swords popup stays and the swords are as they
+        // were, and the skip popup skips no level. A video that succeeds closes the extra-swords popup with three swords.
+        [Fact]
+        public void AFailedVideoGivesNoSwordsAndSkipsNoLevel()
+        {
+            using (game.NewSave())
+            {
+                game.Enter(game.Do(() => CSingleton<GameDataMgr>.Instance.levelData.items.First(l => l.levelID == 2)));
+                var admob = (Sdk_Admob)game.Do(() => SdkMgr.Get(SdkID.Admob));
+                Action<string, string, bool> video = (popup, button, fails) => game.Do(() =>
+                {
+                    GameRunner.FindNode(popup).transform.Find(button).GetComponent<GameCore.UGUI.CUIButton>().onClick.Invoke();
+                    if (fails) admob.HandleRewardBasedVideoFailedToLoad(null, null);
+                });
+                Func<int> swords = () => game.Do(() => GameController.active.swordCount);
+
+                game.Do(() => Singleton<GameLogicMgr>.Instance.game.SetSwordCount(1, false));
+                game.Do(() => typeof(GameWrapper).GetMethod("ShowExtraSwordBuyPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Singleton<GameLogicMgr>.Instance.game, null));
+                game.Frames(60);
+                video("@Popup_AddHp", "win/BtnUse2", true);
+                game.Frames(60);
+                Assert.Equal(1, swords());
+                Assert.Contains("@Popup_AddHp", game.Screen());
+                video("@Popup_AddHp", "win/BtnUse2", false);
+                game.Frames(120);
+                Assert.Equal(3, swords());
+                Assert.DoesNotContain("@Popup_AddHp", game.Screen());
+
+                game.Click("@BtnPause");
+                game.Frames(60);
+                game.Click("BtnSkip");
+                game.Frames(60);
+                video("@Popup_Skip", "win/BtnUseVideo", true);
+                game.Frames(60);
+                Assert.Contains("@Popup_Skip", game.Screen());
+                Assert.True(game.Do(() => Singleton<GameLogicMgr>.Instance.game.IsPaused()));
+            }
         }
     }
 }
