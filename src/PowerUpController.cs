@@ -617,8 +617,8 @@ public class PowerUpController : MonoBehaviour {
             break;
 
         case BoosterType.Shield: 
-            // A counter that is still hidden is revealed rather than incremented, because its
-            // number was already set when the shield was added.
+            // A counter that is still hidden is revealed; one already shown is set to the shields
+            // held, which the add has already counted.
             if (_shieldCount > 0) {
                 PowerUpHudCounter counter = GetCounter(shieldCounterName);
                 if (counter != null) {
@@ -627,7 +627,7 @@ public class PowerUpController : MonoBehaviour {
                         labelObject.SetActive(true);
                     }
                     else {
-                        ChangeCounterNumber(shieldCounterName, CountOnCounter(shieldCounterName) + 1);
+                        ChangeCounterNumber(shieldCounterName, _shieldCount);
                     }
                 }
             }
